@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using AlteTia.Core.DependencyServices;
+using SQLite;
+
+namespace AlteTia.Droid.DependencyServices
+{
+    /// <summary>
+    /// Keeps one async connection per database path for the whole process, shared by every
+    /// instance.
+    /// </summary>
+    public class SQLiteService : ISQLiteService, IDisposable
+    {
+        private static readonly ConcurrentDictionary<string, SQLiteAsyncConnection> _connections;
+
+        static SQLiteService()
+        {
+            _connections = new ConcurrentDictionary<string, SQLiteAsyncConnection>();
+        }
+
+        public SQLiteConnection GetConnection(Database database, string map = null)
+        {
+            return GetAsyncConnection(database, map).GetConnection();
+        }
+
+        public SQLiteAsyncConnection GetAsyncConnection(Database database, string map = null)
+        {
+            var path = GetDatabasePath(database, map);
+
+            // The connection argument is built even when the path is already cached. Only the
+            // first one stored is kept and returned.
+            return _connections.GetOrAdd(path, new SQLiteAsyncConnection(path, true));
+        }
+
+        /// <summary>
+        /// Closes and disposes every cached connection, then empties the cache so that the next
+        /// call opens new ones.
+        /// </summary>
+        public void CloseAllConnections()
+        {
+            foreach (var connection in _connections.Select(c => c.Value.GetConnection()))
+            {
+                connection.Close();
+                connection.Dispose();
+            }
+            _connections.Clear();
+        }
+
+        public bool DatabaseExists(Database database, string map = null)
+        {
+            return File.Exists(GetDatabasePath(database, map));
+        }
+
+        public void DeleteDatabase(Database database, string map = null)
+        {
+            // Maps deletes every file directly inside the Documents folder, not only .mbtiles
+            // files. The map argument is ignored.
+            if (database == Database.Maps)
+            {
+                foreach (var filePath in Directory.GetFiles(GetDatabasePath(database)))
+                {
+                    File.Delete(filePath);
+                }
+
+                return;
+            }
+
+            if (DatabaseExists(database, map))
+                File.Delete(GetDatabasePath(database, map));
+        }
+
+        public string GetDatabasePath(Database database, string map = null)
+        {
+            // Map needs a name because its path is "<map>.mbtiles" in Documents. An enum value
+            // without a case returns an empty string.
+            if (database == Database.Map && string.IsNullOrEmpty(map))
+                throw new ArgumentException("Map parameter is required when using database type 'Map'!", nameof(map));
+
+            var path = string.Empty;
+            switch (database)
+            {
+                case Database.Default:
+                    path = FileAccessHelper.GetLocalFilePath("data.db3");
+                    break;
+                case Database.Map:
+                    path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), $"{ map }.mbtiles");
+                    break;
+                case Database.Maps:
+                    path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
+                    break;
+            }
+
+            return path;
+        }
+
+        public void Dispose()
+        {
+            CloseAllConnections();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using AlteTia.Core.DependencyServices;
+using AlteTia.Core.Model.Data;
+using AlteTia.Core.Repositories.Interfaces;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+
+namespace AlteTia.Core.Repositories
+{
+    /// <summary>
+    /// Queries image entries in the Data database directly, with no caching.
+    /// </summary>
+    public class ImageDatabaseRepository : BaseDatabaseRepository<ImageEntry>, IImageDatabaseRepository
+    {
+        public ImageDatabaseRepository(ISQLiteService sqliteService) : base(sqliteService, Database.Data)
+        {
+        }
+
+        public virtual ImageEntry GetFirstMatchingEntry(Expression<System.Func<ImageEntry, bool>> predExpr)
+        {
+            // The predicate is an expression tree that SQLite-net turns into SQL, so it may use
+            // only members it can translate.
+            return GetConnection().Table<ImageEntry>()?.FirstOrDefault(predExpr);
+        }
+
+        public virtual async Task<ImageEntry> GetFirstMatchingEntryAsync(Expression<System.Func<ImageEntry, bool>> predExpr)
+        {
+            var table = GetAsyncConnection().Table<ImageEntry>();
+            if (table != null)
+                return await table.FirstOrDefaultAsync(predExpr).ConfigureAwait(false);
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using Acr.UserDialogs;
+using MvvmCross.Forms.Presenters;
+using MvvmCross.Forms.Presenters.Attributes;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using AlteTia.Core.Model.Settings;
+using AlteTia.Core.Pages;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace AlteTia.Core.ViewModels
+{
+    /// <summary>
+    /// Plain category page in the overflow tab; it puts the overflow list back when another tab is
+    /// selected.
+    /// </summary>
+    public class CollectableMoreViewModel : CollectableViewModel
+    {
+        private readonly IMvxFormsPagePresenter _formsPagePresenter;
+
+        public CollectableMoreViewModel(IMvxFormsPagePresenter formsPagePresenter, IUserDialogs userDialogs, IAppSettings appSettings, IMvxNavigationService navigationService) : base(userDialogs, appSettings, navigationService)
+        {
+            _formsPagePresenter = formsPagePresenter;
+        }
+
+        public override void ViewAppeared()
+        {
+            base.ViewAppeared();
+
+            if (!(_formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
+                return;
+
+            // The handler detaches itself before swapping pages, so it runs once for the tab
+            // change that leaves this page.
+            tab.CurrentPageChanged += OnTabbedPageCurrentPageChanged;
+        }
+
+        private void OnTabbedPageCurrentPageChanged(Object sender, EventArgs e)
+        {
+            if (!(_formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
+                return;
+
+
+            if(tab.CurrentPage is MvvmCross.Forms.Views.MvxContentPage contentPage)
+            {
+                // Fires only when a tab other than this page became current.
+                if(contentPage.ViewModel != this)
+                {
+                    // Removing and adding children can raise CurrentPageChanged again, so the
+                    // handler is detached first.
+                    tab.CurrentPageChanged -= OnTabbedPageCurrentPageChanged;
+
+                    var currentPage = tab.Children.Last();
+
+                    tab.Children.Remove(currentPage);
+
+                    var instanceRequest = new MvxViewModelInstanceRequest(typeof(CollectableMoreTabViewModel));
+                    // A null parameter makes Prepare keep the list it already holds.
+                    instanceRequest.ViewModelInstance = _formsPagePresenter.ViewModelLoader.LoadViewModel<IEnumerable<CollectableRootViewModel.CollectableDataModel>>(
+                        instanceRequest, null, null, null);
+
+                    var page = _formsPagePresenter.CreatePage(typeof(CollectableMoreTabPage), instanceRequest,
+                        new MvxTabbedPagePresentationAttribute(TabbedPosition.Tab));
+
+                    tab.Children.Add(page);
+                }
+            }
+        }
+    }
+}

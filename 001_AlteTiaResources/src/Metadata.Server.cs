@@ -8,8 +8,25 @@ namespace AlteTia.Resources
         /// </summary>
         public static string[] DownloadUrls { get { return new[]
         {
-            "https://downloads.example/{0}",
+            ServerUrl("https://downloads.example/{0}"),
         }; } }
+
+        /// <summary>
+        /// {0} is the game ID and {1} the category key.
+        /// </summary>
+        public static string SpeedrunEntriesUrl { get { return ServerUrl("https://backend.example/apps/api/v1/GetSpeedrunEntries?game={0}&category={1}"); } }
+
+        /// <summary>
+        /// When the environment variable ALTETIA_SERVER is set, the scheme and host of url are
+        /// replaced by its value and the path is kept; otherwise url is returned unchanged.
+        /// </summary>
+        internal static string ServerUrl(string url)
+        {
+            var server = System.Environment.GetEnvironmentVariable("ALTETIA_SERVER");
+            if (string.IsNullOrEmpty(server))
+                return url;
+            return server.TrimEnd('/') + url.Substring(url.IndexOf('/', url.IndexOf("://", System.StringComparison.Ordinal) + 3));
+        }
 
         /// <summary>
         /// Must stay const because Metadata.cs builds a const from it.

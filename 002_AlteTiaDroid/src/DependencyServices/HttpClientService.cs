@@ -53,7 +53,7 @@ namespace AlteTia.Droid.DependencyServices
                     { "bundleId", Android.App.Application.Context.PackageName },
                     { "id", uniqueID }
                 };
-                string response = await (await client.PostAsync("https://backend.example/apps/api/v1/GetAffiliateCount", new UrlEncodedContent(requestParams))).Content.ReadAsStringAsync();
+                string response = await (await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/GetAffiliateCount"), new UrlEncodedContent(requestParams))).Content.ReadAsStringAsync();
 
                 byte[] data = Convert.FromBase64String(response);
                 // The ID is lower-cased and stripped of every non-alphanumeric character before
@@ -99,7 +99,7 @@ namespace AlteTia.Droid.DependencyServices
                     { "id", uniqueID }
                 };
 
-                string response = await (await client.PostAsync("https://backend.example/apps/api/v1/VerifyAffiliateID", new UrlEncodedContent(requestParams))).Content.ReadAsStringAsync();
+                string response = await (await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/VerifyAffiliateID"), new UrlEncodedContent(requestParams))).Content.ReadAsStringAsync();
                 // Only the exact body "success" counts as verified. Any other body, including an
                 // error page, gives false.
                 return response == "success";
@@ -116,7 +116,7 @@ namespace AlteTia.Droid.DependencyServices
                     { "code", code }
                 };
 
-                var response = await (await client.PostAsync("https://backend.example/apps/api/v1/GetCloudSyncData", new UrlEncodedContent(requestParams))).Content.ReadAsStringAsync();
+                var response = await (await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/GetCloudSyncData"), new UrlEncodedContent(requestParams))).Content.ReadAsStringAsync();
                 return response;
             }
         }
@@ -139,7 +139,7 @@ namespace AlteTia.Droid.DependencyServices
                 uploadDataContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 System.Net.Http.HttpResponseMessage uploadCodeResponse =
-                    await client.PostAsync("https://backend.example/apps/api/v1/SetCloudSyncData", uploadDataContent);
+                    await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/SetCloudSyncData"), uploadDataContent);
                 string uploadCode = await uploadCodeResponse.Content.ReadAsStringAsync();
                 return uploadCode;
             }
@@ -207,7 +207,7 @@ namespace AlteTia.Droid.DependencyServices
                 uploadDataContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 // The response is not read, so the caller never sees a failure status.
-                await client.PostAsync("https://backend.example/apps/api/v1/SubmitSupportRequestData", uploadDataContent);
+                await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/SubmitSupportRequestData"), uploadDataContent);
             }
         }
 
@@ -229,7 +229,7 @@ namespace AlteTia.Droid.DependencyServices
 
             using (var client = new HttpClient())
             {
-                await client.PostAsync("https://backend.example/apps/api/v1/ReportSponsoringPurchase", reportContent);
+                await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/ReportSponsoringPurchase"), reportContent);
             }
         }
 
@@ -237,7 +237,7 @@ namespace AlteTia.Droid.DependencyServices
         {
             using (var client = new HttpClient())
             {
-                string sponsorsJson = await (await client.GetAsync("https://backend.example/apps/api/v1/GetSponsors")).Content.ReadAsStringAsync();
+                string sponsorsJson = await (await client.GetAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/GetSponsors"))).Content.ReadAsStringAsync();
 
                 var response = JsonConvert.DeserializeObject<Sponsor[]>(sponsorsJson);
                 return response;

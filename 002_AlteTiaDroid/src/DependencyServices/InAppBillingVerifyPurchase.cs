@@ -102,7 +102,7 @@ namespace AlteTia.Droid.DependencyServices
                     ).ToString());
                     verifyPurchaseContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-                    System.Net.Http.HttpResponseMessage verifyResponse = await client.PostAsync("https://backend.example/apps/api/v1/VerifyGoogleInAppPurchase",
+                    System.Net.Http.HttpResponseMessage verifyResponse = await client.PostAsync(Metadata.ServerUrl("https://backend.example/apps/api/v1/VerifyGoogleInAppPurchase"),
                         verifyPurchaseContent);
 
                     var verifyResponseStatusCode = verifyResponse.StatusCode;

@@ -6,7 +6,7 @@ namespace AlteTia.Resources
 {
     internal static partial class Metadata
     {
-        public enum AdMobType { Root, Banner, Interstitial }
+        public enum AdMobType { Root, Banner, Interstitial, Rewarded }
 
         /// <summary>
         /// Matches only the exact, case-sensitive strings "Android" and "iOS". Any other value,
@@ -46,6 +46,9 @@ namespace AlteTia.Resources
 
                         case AdMobType.Interstitial:
                             return "<ADMOB_ANDROID_INTERSTITIAL_UNIT_ID>";
+
+                        case AdMobType.Rewarded:
+                            return "<ADMOB_ANDROID_REWARDED_UNIT_ID>";
                     }
                     break;
 

@@ -1,0 +1,71 @@
+// The headless launcher (Android's home screen): makes the data folder, creates the app's [Application] and starts its
+// [Activity(MainLauncher = true)] with the optional URL as intent data, then prints the screen and runs commands from stdin.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.Headless
+{
+    public static class Host
+    {
+        static string _dataFolder;
+
+        // The app's data folder (its sandbox): ALTETIA_DATA, else <temp>/altetia-app. HOME points to it.
+        public static string DataFolder => _dataFolder ?? (_dataFolder = Environment.GetEnvironmentVariable("ALTETIA_DATA") ?? Path.Combine(Path.GetTempPath(), "altetia-app"));
+
+        // The launched app: assembly AlteTia.Droid, or the file named by ALTETIA_APP_ASSEMBLY.
+        public static Assembly AppAssembly { get; private set; }
+
+        public static int Run(string[] args)
+        {
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("HOME", DataFolder);
+            Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
+            Directory.CreateDirectory(Path.Combine(DataFolder, ".local", "share"));
+            var path = Environment.GetEnvironmentVariable("ALTETIA_APP_ASSEMBLY");
+            try
+            {
+                AppAssembly = path != null ? Assembly.LoadFrom(path) : Assembly.Load("AlteTia.Droid");
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine($"Cannot load the app assembly {path ?? "AlteTia.Droid"}: {e.Message}");
+                return 1;
+            }
+            var types = AppAssembly.GetTypes();
+            var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            if (launcher == null)
+            {
+                Console.Error.WriteLine("The app has no [Activity(MainLauncher = true)].");
+                return 1;
+            }
+            MainLoop.Attach();
+            var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null) ?? typeof(Application);
+            var application = (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            MainLoop.Run(application.OnCreate);
+            MainLoop.Post(() => Activity.Launch(new Intent(Intent.ActionView, args.Length > 0 ? Android.Net.Uri.Parse(args[0]) : null, application, launcher)));
+            for (var command = "show"; command != null && command.Trim() != "quit"; command = Console.ReadLine())
+            {
+                try
+                {
+                    Screen.Execute(command);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine(e);
+                    Overlay.Note("error: " + ((e as TargetInvocationException)?.InnerException ?? e).Message);
+                }
+                MainLoop.RunUntilIdle();
+                Console.Write(Activity.Stack.Count > 0 ? Screen.Print() : string.Concat(Overlay.TakeNotes().Select(n => n + "\n")) + "app closed\n---\n");
+                Console.Out.Flush();
+                if (Activity.Stack.Count == 0)
+                    break;
+            }
+            return 0;
+        }
+    }
+}

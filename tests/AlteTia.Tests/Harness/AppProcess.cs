@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace AlteTia.Tests.Harness
+{
+    /// <summary>
+    /// The app started through the headless launcher (stubs/AndroidHost) in its own data folder, driven by screen commands.
+    /// </summary>
+    public sealed class AppProcess : IDisposable
+    {
+        static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
+        readonly Process _process;
+        readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
+        readonly StringBuilder _errors = new StringBuilder();
+        readonly bool _ownDataFolder;
+
+        public AppProcess(string url = null, string dataFolder = null, IDictionary<string, string> environment = null)
+        {
+            _ownDataFolder = dataFolder == null;
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "altetia-test-" + Guid.NewGuid().ToString("N"));
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            info.ArgumentList.Add(HostDll());
+            if (url != null)
+                info.ArgumentList.Add(url);
+            info.Environment["ALTETIA_DATA"] = DataFolder;
+            foreach (var pair in environment ?? new Dictionary<string, string>())
+                info.Environment[pair.Key] = pair.Value;
+            _process = Process.Start(info);
+            _process.OutputDataReceived += (s, e) => { if (e.Data != null) _lines.Add(e.Data); else _lines.CompleteAdding(); };
+            _process.ErrorDataReceived += (s, e) => { lock (_errors) _errors.AppendLine(e.Data); };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            Screen = ReadScreen("start");
+        }
+
+        /// <summary>The app's data folder (its HOME).</summary>
+        public string DataFolder { get; }
+
+        /// <summary>The last screen printed, without its closing "---" line.</summary>
+        public string Screen { get; private set; }
+
+        /// <summary>Sends a command line and returns the screen printed after it.</summary>
+        public string Send(string command)
+        {
+            _process.StandardInput.WriteLine(command);
+            _process.StandardInput.Flush();
+            return Screen = ReadScreen(command);
+        }
+
+        /// <summary>Sends "show" until the screen contains the text; fails after the given seconds.</summary>
+        public string WaitFor(string text, int seconds = 30)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (!Screen.Contains(text))
+            {
+                if (DateTime.UtcNow > deadline)
+                    throw new TimeoutException($"'{text}' did not show within {seconds} s.\nScreen:\n{Screen}\nErrors:\n{Errors}");
+                Send("show");
+            }
+            return Screen;
+        }
+
+        string ReadScreen(string command)
+        {
+            var screen = new StringBuilder();
+            var deadline = DateTime.UtcNow + Timeout;
+            while (true)
+            {
+                string line;
+                try
+                {
+                    if (!_lines.TryTake(out line, Timeout))
+                        line = null;
+                }
+                catch (InvalidOperationException)
+                {
+                    line = null;
+                }
+                if (line == null || DateTime.UtcNow > deadline)
+                    throw new TimeoutException($"No screen after '{command}' (app {(_process.HasExited ? "exited" : "still running")}).\nOutput:\n{screen}\nErrors:\n{Errors}");
+                if (line == "---")
+                    return screen.ToString();
+                screen.AppendLine(line);
+            }
+        }
+
+        /// <summary>What the app wrote to stderr so far.</summary>
+        public string Errors { get { lock (_errors) return _errors.ToString(); } }
+
+        static string HostDll()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "AlteTia.slnx")))
+                dir = dir.Parent;
+            if (dir == null)
+                throw new FileNotFoundException("Repository root (AlteTia.slnx) not found above " + AppContext.BaseDirectory);
+            var config = AppContext.BaseDirectory.Contains($"{Path.DirectorySeparatorChar}Release{Path.DirectorySeparatorChar}") ? "Release" : "Debug";
+            var dll = new[] { config, config == "Debug" ? "Release" : "Debug" }
+                .Select(c => Path.Combine(dir.FullName, "stubs", "AndroidHost", "bin", c, "net10.0", "AndroidHost.dll")).FirstOrDefault(File.Exists);
+            return dll ?? throw new FileNotFoundException("AndroidHost.dll not built under stubs/AndroidHost/bin");
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!_process.HasExited)
+                    _process.Kill(true);
+                _process.WaitForExit(5000);
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            _process.Dispose();
+            if (_ownDataFolder && Directory.Exists(DataFolder))
+                Directory.Delete(DataFolder, true);
+        }
+    }
+}

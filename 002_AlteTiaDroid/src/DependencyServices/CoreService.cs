@@ -197,9 +197,9 @@ namespace AlteTia.Droid.DependencyServices
         {
             switch (feature)
             {
-                case Feature.Messenger:
+                case Feature.ChangeAppIcon:
                     return false;
-                case Feature.Subscriptions:
+                case Feature.DeviceSearchIndex:
                 default:
                     return false;
             }

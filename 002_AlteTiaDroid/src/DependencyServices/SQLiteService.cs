@@ -55,9 +55,9 @@ namespace AlteTia.Droid.DependencyServices
 
         public void DeleteDatabase(Database database, string map = null)
         {
-            // Maps deletes every file directly inside the Documents folder, not only .mbtiles
-            // files. The map argument is ignored.
-            if (database == Database.Maps)
+            // MapDirectory deletes every file directly inside the Documents folder, not only
+            // .mbtiles files. The map argument is ignored.
+            if (database == Database.MapDirectory)
             {
                 foreach (var filePath in Directory.GetFiles(GetDatabasePath(database)))
                 {
@@ -81,13 +81,13 @@ namespace AlteTia.Droid.DependencyServices
             var path = string.Empty;
             switch (database)
             {
-                case Database.Default:
+                case Database.Data:
                     path = FileAccessHelper.GetLocalFilePath("data.db3");
                     break;
                 case Database.Map:
                     path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), $"{ map }.mbtiles");
                     break;
-                case Database.Maps:
+                case Database.MapDirectory:
                     path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
                     break;
             }

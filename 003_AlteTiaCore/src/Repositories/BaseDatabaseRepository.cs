@@ -26,9 +26,9 @@ namespace AlteTia.Core.Repositories
             _sqliteService = sqliteService;
             _database = database;
 
-            // Persist and Map databases skip CreateTable here, so repositories over them rely on
-            // the table already existing.
-            if (database == Database.Persist || database == Database.Map)
+            // The shipped Data database and Map databases skip CreateTable here, so repositories
+            // over them rely on the table already existing.
+            if (database == Database.Data || database == Database.Map)
                 return;
 
             GetConnection().CreateTable<T>();

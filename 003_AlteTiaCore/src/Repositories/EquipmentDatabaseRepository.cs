@@ -44,7 +44,7 @@ namespace AlteTia.Core.Repositories
                     var u = upgrade;
                     // A material may be an Item or another piece of equipment; items are tried
                     // first.
-                    u.Item = items.FirstOrDefault(i => i.Key == upgrade.ItemKey) ?? data.FirstOrDefault(d => d.Key == upgrade.ItemKey);
+                    u.Item = (IEquipmentItem)items.FirstOrDefault(i => i.Key == upgrade.ItemKey) ?? data.FirstOrDefault(d => d.Key == upgrade.ItemKey);
                 }
 
                 foreach (var entry in data)

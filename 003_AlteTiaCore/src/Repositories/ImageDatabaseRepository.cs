@@ -20,7 +20,12 @@ namespace AlteTia.Core.Repositories
         {
             // The predicate is an expression tree that SQLite-net turns into SQL, so it may use
             // only members it can translate.
-            return GetConnection().Table<ImageEntry>()?.FirstOrDefault(predExpr);
+            return GetFirstMatchingEntry<ImageEntry>(predExpr);
+        }
+
+        public virtual T GetFirstMatchingEntry<T>(Expression<System.Func<T, bool>> predExpr) where T : class, new()
+        {
+            return GetConnection().Table<T>()?.FirstOrDefault(predExpr);
         }
 
         public virtual async Task<ImageEntry> GetFirstMatchingEntryAsync(Expression<System.Func<ImageEntry, bool>> predExpr)

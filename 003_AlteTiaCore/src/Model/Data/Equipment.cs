@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using PropertyChanged;
 using SQLite;
 
 namespace AlteTia.Core.Model.Data
@@ -9,7 +10,7 @@ namespace AlteTia.Core.Model.Data
     /// Equipment row with change notification; its upgrade materials are filled in separately
     /// because that column is ignored by the database.
     /// </summary>
-    [Table("equipment")]
+    [Table("equipment"), DoNotNotify]
     public class Equipment : ProgressBaseModel, IEquipmentItem
     {
         #region Fields

@@ -21,6 +21,9 @@ namespace AlteTia.Core.Model.Data
 		[JsonIgnore]
 		public string DescriptionKey { get; protected set; }
 
+		[JsonIgnore]
+		public string NameKey { get; protected set; }
+
 		[Column("map")]
 		public string Map { get; set; }
 

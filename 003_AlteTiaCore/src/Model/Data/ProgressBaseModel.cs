@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using PropertyChanged;
 using AlteTia.Core.Helpers;
 
@@ -15,6 +17,9 @@ namespace AlteTia.Core.Model.Data
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+			=> PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(((MemberExpression)property.Body).Member.Name));
 
 		/// <summary>
 		/// Recognised progress words in the lowercased, trimmed filter match when their predicate

@@ -9,7 +9,7 @@ namespace AlteTia.Core.Model.Messages
         /// ProgressChanged covers both Progress and EquipmentProgress. AppSettings sets
         /// RelevantProperty to the name of the property that changed.
         /// </summary>
-        public enum OccuredEvent { UnlocksChanged = 0, RemoveAds, ProgressChanged, UserMarkersChanged, PushDataChanged, DownloadedMapsChanged, MigrationCompleted }
+        public enum OccuredEvent { UnlocksChanged = 0, RemoveAds, ProgressChanged, UserMarkersChanged, PushDataChanged, DownloadedMapsChanged, MigrationCompleted, DataReset }
         public OccuredEvent Event { get; }
         /// <summary>
         /// Null when the sender names no property.

@@ -1,0 +1,9 @@
+using System;
+
+namespace AlteTia.Core.Helpers
+{
+    public static class TimestampHelper
+    {
+        public static ulong GetCurrentUnixTimestamp() => (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+}

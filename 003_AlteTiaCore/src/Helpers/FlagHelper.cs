@@ -14,5 +14,10 @@ namespace AlteTia.Core.Helpers
             { "!done", e => e.IsDone },
             { "!undone", e => !e.IsDone },
         };
+
+        /// <summary>
+        /// The progress search words as a search bar offers them.
+        /// </summary>
+        public static readonly Controls.SearchConfig ProgressSearchConfig = new Controls.SearchConfig("show_done", new List<string>(ProgressMatches.Keys).ToArray());
     }
 }

@@ -4,6 +4,7 @@ using AlteTia.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
 
 namespace AlteTia.Core.Pages
 {
@@ -17,7 +18,7 @@ namespace AlteTia.Core.Pages
             // InitializeComponent so the tabs are already at the bottom when the XAML builds the
             // page.
             if(Device.RuntimePlatform == "Android")
-                this.On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+                this.On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
 
             InitializeComponent();
         }

@@ -2,7 +2,6 @@ using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using AlteTia.Core.Extensions;
 using AlteTia.Core.Model.Data;
-using AlteTia.Core.Services.Interfaces;
 using AlteTia.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;

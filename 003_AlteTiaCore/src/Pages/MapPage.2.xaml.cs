@@ -11,9 +11,6 @@ using Point = Mapsui.Geometries.Point;
 
 namespace AlteTia.Core.Pages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
-	[MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, WrapInNavigationPage = true,
-		Position = MasterDetailPosition.Detail)]
 	public partial class MapPage : MvxContentPage<MapViewModel>
 	{
 		#region Fields

@@ -8,8 +8,6 @@ using AlteTia.Core.ViewModels;
 
 namespace AlteTia.Core.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
     public partial class SettingsPage : MvxContentPage<SettingsViewModel>
     {
         /// <summary>

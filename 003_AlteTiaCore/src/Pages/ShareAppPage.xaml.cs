@@ -7,6 +7,7 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
+using VisualElement = Xamarin.Forms.VisualElement;
 
 namespace AlteTia.Core.Pages
 {

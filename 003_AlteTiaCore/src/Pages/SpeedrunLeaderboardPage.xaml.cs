@@ -12,7 +12,7 @@ using Xamarin.Forms.Xaml;
 
 namespace AlteTia.Core.Pages
 {
-    [MvxTabbedPagePresentation(TabbedPosition.Bottom, WrapInNavigationPage = false)]
+    [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SpeedrunLeaderboardPage : MvxContentPage<SpeedrunLeaderboardViewModel>
     {

@@ -18,7 +18,7 @@ namespace AlteTia.Core.Pages
         public UsedSoftwarePage()
         {
             InitializeComponent();
-            foreach (UsedLibrary library in DependencyService.Get<ICoreService>().GetUsedLibraries())
+            foreach (UsedLibrary library in MvvmCross.Mvx.IoCProvider.Resolve<ICoreService>().GetUsedLibraries())
             {
                 SettingsActionCell libraryCell = new SettingsActionCell()
                 {

@@ -28,16 +28,25 @@ namespace AlteTia.Core.ViewModels
         public override void ViewAppeared()
         {
             base.ViewAppeared();
+            WatchTabChange(_formsPagePresenter, this);
+        }
 
+        /// <summary>
+        /// Also used by the grouped page of the overflow tab.
+        /// </summary>
+        internal static void WatchTabChange(IMvxFormsPagePresenter _formsPagePresenter, IMvxViewModel viewModel)
+        {
             if (!(_formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
                 return;
 
             // The handler detaches itself before swapping pages, so it runs once for the tab
             // change that leaves this page.
-            tab.CurrentPageChanged += OnTabbedPageCurrentPageChanged;
+            EventHandler handler = null;
+            handler = (sender, e) => OnTabbedPageCurrentPageChanged(_formsPagePresenter, viewModel, handler);
+            tab.CurrentPageChanged += handler;
         }
 
-        private void OnTabbedPageCurrentPageChanged(Object sender, EventArgs e)
+        private static void OnTabbedPageCurrentPageChanged(IMvxFormsPagePresenter _formsPagePresenter, IMvxViewModel viewModel, EventHandler handler)
         {
             if (!(_formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
                 return;
@@ -46,11 +55,11 @@ namespace AlteTia.Core.ViewModels
             if(tab.CurrentPage is MvvmCross.Forms.Views.MvxContentPage contentPage)
             {
                 // Fires only when a tab other than this page became current.
-                if(contentPage.ViewModel != this)
+                if(contentPage.ViewModel != viewModel)
                 {
                     // Removing and adding children can raise CurrentPageChanged again, so the
                     // handler is detached first.
-                    tab.CurrentPageChanged -= OnTabbedPageCurrentPageChanged;
+                    tab.CurrentPageChanged -= handler;
 
                     var currentPage = tab.Children.Last();
 

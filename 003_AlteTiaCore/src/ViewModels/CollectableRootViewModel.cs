@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using AlteTia.Core.Helpers;
-using AlteTia.Core.Model.ComponentModel;
 using AlteTia.Core.Model.Data;
 using AlteTia.Core.Model.Messages;
 using AlteTia.Core.Model.Settings;

@@ -466,7 +466,7 @@ namespace AlteTia.Core.ViewModels
 
             return true;
         }
-        private bool IsValidMail(string mail)
+        internal static bool IsValidMail(string mail)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace AlteTia.Core.ViewModels
     /// <summary>
     /// Searchable item list from the item repository, ordered by name.
     /// </summary>
-    public class ItemListViewModel : SearchableRepositoryDataViewModel<Item>
+    public class ItemListViewModel : SearchableRepositoryDataWithFilterViewModel<Item>
     {
         public ItemListViewModel(IAppSettings settings, IItemDatabaseRepository databaseRepository) : base(settings, databaseRepository)
         {

@@ -12,7 +12,6 @@ using AlteTia.Core.Model.Data;
 using AlteTia.Core.Model.Settings;
 using AlteTia.Core.Repositories;
 using AlteTia.Core.Resources;
-using AlteTia.Core.Util;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -7,7 +7,7 @@ using AlteTia.Core.ViewModels.Base;
 
 namespace AlteTia.Core.ViewModels
 {
-	public class TipsAndTricksViewModel : SearchableRepositoryDataViewModel<TipsAndTricks>
+	public class TipsAndTricksViewModel : SearchableRepositoryDataWithFilterViewModel<TipsAndTricks>
 	{
 		/// <summary>
 		/// Turns off the base class's progress dialog for this list.

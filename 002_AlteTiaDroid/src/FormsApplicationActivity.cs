@@ -17,7 +17,6 @@ using MvvmCross.Forms.Platforms.Android.Views;
 using MvvmCross.Forms.Views;
 using MvvmCross.Navigation;
 using AlteTia.Core.DependencyServices;
-using AlteTia.Core.Model.Factories;
 using AlteTia.Core.Model.Messages;
 using AlteTia.Core.Resources;
 using AlteTia.Core.ViewModels;

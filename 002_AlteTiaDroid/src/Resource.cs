@@ -227,6 +227,8 @@ namespace AlteTia.Droid {
             
             public const int Help = 2131165299;
             
+            public const int ic_application = 2131165630;
+            
             public const int ic_arrow_down_24dp = 2131165300;
             
             public const int ic_audiotrack_dark = 2131165301;
@@ -308,6 +310,12 @@ namespace AlteTia.Droid {
             public const int ic_group_expand_15 = 2131165339;
             
             public const int ic_keyboard_black_24dp = 2131165340;
+            
+            public const int ic_map_dungeon = 2131165631;
+            
+            public const int ic_map_heart = 2131165632;
+            
+            public const int ic_map_shard = 2131165633;
             
             public const int ic_media_pause_dark = 2131165341;
             
@@ -892,6 +900,58 @@ namespace AlteTia.Droid {
             }
             
             private Drawable() {
+            }
+        }
+        
+        public class Layout {
+            
+            public const int splashscreen = 2131427328;
+            
+            public const int tabs = 2131427329;
+            
+            public const int toolbar = 2131427330;
+            
+            static Layout() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
+            }
+        }
+        
+        public class String {
+            
+            public const int download_progress_description = 2131689472;
+            
+            public const int download_progress_title = 2131689473;
+            
+            public const int error_database_copy_failed = 2131689474;
+            
+            public const int file_corrupted = 2131689475;
+            
+            public const int shortcut_checklists = 2131689476;
+            
+            public const int shortcut_settings = 2131689477;
+            
+            public const int toast_close_info = 2131689478;
+            
+            static String() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private String() {
+            }
+        }
+        
+        public class Xml {
+            
+            public const int shortcuts = 2131886080;
+            
+            static Xml() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Xml() {
             }
         }
     }

@@ -5,6 +5,7 @@ using MvvmCross;
 using MvvmCross.Forms.Platforms.Android.Core;
 using MvvmCross.IoC;
 using AlteTia.Core.DependencyServices;
+using AlteTia.Core.Services;
 using AlteTia.Droid.DependencyServices;
 using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
@@ -17,6 +18,18 @@ namespace AlteTia.Droid
             base.InitializeFirstChance(iocProvider);
 
 			iocProvider.RegisterSingleton<ILocalizeService>(new LocalizeService());
+            iocProvider.LazyConstructAndRegisterSingleton<ISQLiteService, SQLiteService>();
+            iocProvider.LazyConstructAndRegisterSingleton<ICoreService, CoreService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IHttpClientService, HttpClientService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IFileDownloadService, FileDownloadService>();
+            iocProvider.LazyConstructAndRegisterSingleton<ICloudSyncService, CloudSyncService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IMigrationService, MigrationService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IKeyboardService, KeyboardService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IInAppBillingVerifyPurchaseEx, InAppBillingVerifyPurchase>();
+            iocProvider.LazyConstructAndRegisterSingleton<IThemeService, ThemeService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IVersionService, VersionService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IDeviceInfoService, DeviceInfoService>();
+            iocProvider.LazyConstructAndRegisterSingleton<IAppResourceService, AppResourceService>();
         }
 
         protected override ILoggerProvider CreateLogProvider()

@@ -46,10 +46,11 @@ namespace AlteTia.Droid.DependencyServices
                 try
                 {
                     // Data is treated as old format when it deserializes as a flat string-to-bool
-                    // map. The new nested format fails this and returns false. A null string also
-                    // throws here, so it returns false.
+                    // map with entries; the empty default "{}" has nothing to migrate. The new
+                    // nested format fails this and returns false. A null string also throws here,
+                    // so it returns false.
                     var dataToMigrate = JsonConvert.DeserializeObject<System.Collections.Generic.IDictionary<string, bool>>(data);
-                    return true;
+                    return dataToMigrate.Count > 0;
                 }
                 catch
                 {

@@ -5,6 +5,9 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ResolutionGroupName("ZalvaVex")]
+[assembly: ExportEffect(typeof(AlteTia.Droid.Effects.ShadowEffect), "ShadowEffect")]
+
 namespace AlteTia.Droid.Effects
 {
     /// <summary>

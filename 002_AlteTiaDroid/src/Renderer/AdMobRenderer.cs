@@ -9,6 +9,8 @@ using AlteTia.Core.Model.Settings;
 using AlteTia.Core.Services;
 using AlteTia.Resources;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(AdMobView), typeof(AlteTia.Droid.Renderer.AdMobRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

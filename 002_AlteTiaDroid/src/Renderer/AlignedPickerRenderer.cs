@@ -5,6 +5,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AlteTia.Core.Controls;
 
+[assembly: ExportRenderer(typeof(AlignedPicker), typeof(AlteTia.Droid.Renderer.AlignedPickerRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

@@ -4,6 +4,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ImageCell), typeof(AlteTia.Droid.Renderer.CustomImageCellRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

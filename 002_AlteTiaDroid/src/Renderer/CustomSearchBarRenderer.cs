@@ -7,6 +7,8 @@ using Xamarin.Forms.Platform.Android;
 using XColor = Xamarin.Forms.Color;
 using ColorExtensions = Xamarin.Forms.Platform.Android.ColorExtensions;
 
+[assembly: ExportRenderer(typeof(SearchBar), typeof(AlteTia.Droid.Renderer.CustomSearchBarRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

@@ -6,6 +6,8 @@ using AlteTia.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomTableView), typeof(AlteTia.Droid.Renderer.CustomTableViewRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

@@ -6,6 +6,8 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TintedImageButton), typeof(AlteTia.Droid.Renderer.TintedImageButtonRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

@@ -9,6 +9,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(TintedImage), typeof(AlteTia.Droid.Renderer.TintedImageRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

@@ -5,6 +5,8 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WebView), typeof(AlteTia.Droid.Renderer.TransparentWebViewRenderer))]
+
 namespace AlteTia.Droid.Renderer
 {
     /// <summary>

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.App and Android.Content: activities run their lifecycle on the headless main loop
-// (Android.Headless.MainLoop) as Android does; the package manager reads package and versionCode from
+// (Android.Headless.MainLoop) as Android does; the package manager reads package, versionCode and versionName from
 // Properties/AndroidManifest.xml beside the host (else com.ZalvaVex.AlteTia, 1) and knows no installer and no other app;
 // assets and string resources are files beside the host (Assets/, Resources/values/strings.xml); the download manager
 // reports each download as failed (the app then downloads directly); shortcuts are kept in a list.
@@ -304,18 +304,20 @@ namespace Android.Content.PM
     {
         public string PackageName { get; set; }
         public int VersionCode { get; set; }
+        public string VersionName { get; set; }
     }
 
     public class PackageManager : Java.Lang.Object
     {
         internal static readonly PackageManager Instance = new PackageManager();
 
-        internal static readonly Lazy<(string Package, int VersionCode)> Manifest = new Lazy<(string, int)>(() =>
+        internal static readonly Lazy<(string Package, int VersionCode, string VersionName)> Manifest = new Lazy<(string, int, string)>(() =>
         {
             var file = Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml");
             var root = File.Exists(file) ? XDocument.Load(file).Root : null;
             return ((string)root?.Attribute("package") ?? "com.ZalvaVex.AlteTia",
-                (int?)root?.Attribute(XName.Get("versionCode", "http://schemas.android.com/apk/res/android")) ?? 1);
+                (int?)root?.Attribute(XName.Get("versionCode", "http://schemas.android.com/apk/res/android")) ?? 1,
+                (string)root?.Attribute(XName.Get("versionName", "http://schemas.android.com/apk/res/android")) ?? "1.0");
         });
 
         public string GetInstallerPackageName(string packageName) => null;
@@ -325,7 +327,7 @@ namespace Android.Content.PM
             packageName == Manifest.Value.Package ? new ApplicationInfo { PackageName = packageName } : throw new NameNotFoundException(packageName);
 
         public PackageInfo GetPackageInfo(string packageName, int flags) =>
-            packageName == Manifest.Value.Package ? new PackageInfo { PackageName = packageName, VersionCode = Manifest.Value.VersionCode } : throw new NameNotFoundException(packageName);
+            packageName == Manifest.Value.Package ? new PackageInfo { PackageName = packageName, VersionCode = Manifest.Value.VersionCode, VersionName = Manifest.Value.VersionName } : throw new NameNotFoundException(packageName);
 
         public class NameNotFoundException : Exception
         {

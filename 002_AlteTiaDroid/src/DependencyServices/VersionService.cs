@@ -13,10 +13,7 @@ namespace AlteTia.Droid.DependencyServices
 
         public int GetAppVersionCode() => PackageInfo.VersionCode;
 
-        /// <summary>
-        /// The version code: the package info here carries no version name.
-        /// </summary>
-        public string GetAppVersion() => PackageInfo.VersionCode.ToString();
+        public string GetAppVersion() => PackageInfo.VersionName;
 
         /// <summary>
         /// Android apps have no app extensions.

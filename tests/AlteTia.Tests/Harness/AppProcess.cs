@@ -89,20 +89,55 @@ namespace AlteTia.Tests.Harness
             }
         }
 
+        /// <summary>
+        /// Answers the prompts over the home screen (the navigation tutorial may come before or after them) until the
+        /// checklist home shows; returns the titles of the prompts answered.
+        /// </summary>
+        public List<string> AnswerPrompts()
+        {
+            var answered = new List<string>();
+            for (var deadline = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < deadline;)
+            {
+                var screen = Screen;
+                if (screen.StartsWith("Terms of service") && screen.Contains("[Accept]"))
+                {
+                    answered.Add("Terms of service");
+                    Send("tap Accept");
+                }
+                else if (screen.StartsWith("Data privacy") && screen.Contains("[Save]"))
+                {
+                    answered.Add("Data privacy");
+                    Send("tap Save");
+                }
+                else if (screen.StartsWith("Navigation") && screen.Contains("[Close]"))
+                    Send("tap Close");
+                else if (screen.Contains("tabs:") && screen.Contains("Search:"))
+                    return answered;
+                else
+                    Send("show");
+            }
+            throw new TimeoutException("No home screen:\n" + Screen + "\n" + Errors);
+        }
+
         /// <summary>What the app wrote to stderr so far.</summary>
         public string Errors { get { lock (_errors) return _errors.ToString(); } }
 
         static string HostDll()
         {
+            var dll = Path.Combine(RepositoryRoot(), "stubs", "AndroidHost", "bin", Configuration, "net10.0", "AndroidHost.dll");
+            return File.Exists(dll) ? dll : throw new FileNotFoundException("AndroidHost.dll not built: " + dll);
+        }
+
+        /// <summary>The build configuration the tests run in (the stand-ins are built in the same one).</summary>
+        internal static string Configuration =>
+            AppContext.BaseDirectory.Contains($"{Path.DirectorySeparatorChar}Release{Path.DirectorySeparatorChar}") ? "Release" : "Debug";
+
+        internal static string RepositoryRoot()
+        {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "AlteTia.slnx")))
                 dir = dir.Parent;
-            if (dir == null)
-                throw new FileNotFoundException("Repository root (AlteTia.slnx) not found above " + AppContext.BaseDirectory);
-            var config = AppContext.BaseDirectory.Contains($"{Path.DirectorySeparatorChar}Release{Path.DirectorySeparatorChar}") ? "Release" : "Debug";
-            var dll = new[] { config, config == "Debug" ? "Release" : "Debug" }
-                .Select(c => Path.Combine(dir.FullName, "stubs", "AndroidHost", "bin", c, "net10.0", "AndroidHost.dll")).FirstOrDefault(File.Exists);
-            return dll ?? throw new FileNotFoundException("AndroidHost.dll not built under stubs/AndroidHost/bin");
+            return dir?.FullName ?? throw new FileNotFoundException("Repository root (AlteTia.slnx) not found above " + AppContext.BaseDirectory);
         }
 
         public void Dispose()

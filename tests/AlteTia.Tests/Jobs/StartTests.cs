@@ -23,7 +23,7 @@ namespace AlteTia.Tests.Jobs
             {
                 using (var app = new AppProcess(dataFolder: data, environment: Offline))
                 {
-                    var prompts = AnswerPrompts(app);
+                    var prompts = app.AnswerPrompts();
                     Assert.Contains("Data privacy", prompts);
                     Assert.Contains("Terms of service", prompts);
                     Assert.Contains("Search:", app.Screen);
@@ -35,7 +35,7 @@ namespace AlteTia.Tests.Jobs
                 // Saved and accepted: the next start opens on the home screen.
                 using (var app = new AppProcess(dataFolder: data, environment: Offline))
                 {
-                    Assert.Empty(AnswerPrompts(app));
+                    Assert.Empty(app.AnswerPrompts());
                     Assert.Contains("Search:", app.Send("show"));
                 }
             }
@@ -60,7 +60,7 @@ namespace AlteTia.Tests.Jobs
                     Assert.DoesNotContain("Data privacy", app.Screen);
                     app.Send("tap Migrate now");
                     app.Send("tap Start");
-                    Assert.Contains("Data privacy", AnswerPrompts(app));
+                    Assert.Contains("Data privacy", app.AnswerPrompts());
                 }
                 var progress = (string)JObject.Parse(File.ReadAllText(preferences))["EquipmentProgress"];
                 Assert.Matches("^\\{\"[^\"]+\":\\{\"sword\":true\\}\\}$", progress);
@@ -69,36 +69,6 @@ namespace AlteTia.Tests.Jobs
             {
                 Directory.Delete(data, true);
             }
-        }
-
-        /// <summary>
-        /// Answers the prompts over the home screen (the navigation tutorial may come before or after them) until the
-        /// checklist home shows; returns the titles of the prompts answered.
-        /// </summary>
-        private static List<string> AnswerPrompts(AppProcess app)
-        {
-            var answered = new List<string>();
-            for (var deadline = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < deadline;)
-            {
-                var screen = app.Screen;
-                if (screen.StartsWith("Terms of service") && screen.Contains("[Accept]"))
-                {
-                    answered.Add("Terms of service");
-                    app.Send("tap Accept");
-                }
-                else if (screen.StartsWith("Data privacy") && screen.Contains("[Save]"))
-                {
-                    answered.Add("Data privacy");
-                    app.Send("tap Save");
-                }
-                else if (screen.StartsWith("Navigation") && screen.Contains("[Close]"))
-                    app.Send("tap Close");
-                else if (screen.Contains("tabs:") && screen.Contains("Search:"))
-                    return answered;
-                else
-                    app.Send("show");
-            }
-            throw new TimeoutException("No home screen:\n" + app.Screen + "\n" + app.Errors);
         }
     }
 }

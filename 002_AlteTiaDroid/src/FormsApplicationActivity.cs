@@ -34,7 +34,7 @@ namespace AlteTia.Droid
     {
         DateTime _lastCloseInfoToast;
 
-        protected override void OnCreate(Bundle bundle)
+        protected override async void OnCreate(Bundle bundle)
         {
             if (!Forms.IsInitialized)
             {
@@ -137,6 +137,8 @@ namespace AlteTia.Droid
                 // Check if any intents arrived
                 if (Intent?.Data != null)
                 {
+                    // The home builds its tabs into the shown page; a link opens once it has loaded.
+                    while (!CollectableRootViewModel.IsLoaded) await System.Threading.Tasks.Task.Delay(100);
                     try
                     {
                         var navigationService = Mvx.IoCProvider.Resolve<IMvxNavigationService>();

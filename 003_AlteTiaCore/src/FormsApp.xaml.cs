@@ -443,6 +443,7 @@ namespace AlteTia.Core
                 // maps to at least one unlock.
                 appSettings.IsAboUnlock = false;
             }
+            appSettings.PurchasedUnlocks = purchUnlocks;
         }
     }
 }

@@ -15,7 +15,11 @@ namespace Mapsui
         public Color BackColor { get; set; } = new Color(255, 255, 255, 255);
         public bool RotationLock { get; set; }
         public LayerCollection Layers { get; } = new LayerCollection();
-        public Action<INavigator> Home { get; set; }
+        Action<INavigator> _home;
+
+        public Action<INavigator> Home { get => _home; set { _home = value; HomeSet?.Invoke(); } }
+
+        internal event Action HomeSet;
 
         /// <summary>Those of the first tile layer, as its tile source gives them.</summary>
         public IReadOnlyList<double> Resolutions => Layers.OfType<TileLayer>().FirstOrDefault()?.TileSource.Resolutions ?? new double[0];

@@ -111,15 +111,14 @@ namespace Mapsui.UI.Forms
             };
         }
 
-        /// <summary>The viewport starts at the map's Home once the control has a size, as on the device.</summary>
+        /// <summary>The viewport starts at the map's first Home (on the device once the control has a size; nothing is laid out here).</summary>
+        public MapControl() => Map.HomeSet += () => { if (_viewport.Resolution == 0) Map.Home?.Invoke(Navigator); };
+
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);
-            var first = _viewport.Width <= 0;
             _viewport.Width = width;
             _viewport.Height = height;
-            if (first && width > 0)
-                Map.Home?.Invoke(Navigator);
         }
     }
 }

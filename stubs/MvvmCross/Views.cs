@@ -33,7 +33,7 @@ namespace MvvmCross.Forms.Views
     public class MvxContentPage : ContentPage, IMvxPage
     {
         /// <summary>The view model is the page's BindingContext.</summary>
-        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnViewModelSet(); } }
+        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnPropertyChanged(nameof(ViewModel)); OnViewModelSet(); } }
 
         protected virtual void OnViewModelSet() { }
 
@@ -49,7 +49,7 @@ namespace MvvmCross.Forms.Views
 
     public class MvxTabbedPage : TabbedPage, IMvxPage
     {
-        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnViewModelSet(); } }
+        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnPropertyChanged(nameof(ViewModel)); OnViewModelSet(); } }
 
         protected virtual void OnViewModelSet() { }
 
@@ -65,7 +65,7 @@ namespace MvvmCross.Forms.Views
 
     public class MvxMasterDetailPage : FlyoutPage, IMvxPage
     {
-        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnViewModelSet(); } }
+        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnPropertyChanged(nameof(ViewModel)); OnViewModelSet(); } }
 
         protected virtual void OnViewModelSet() { }
 

@@ -80,8 +80,8 @@ namespace AlteTia.Droid.DependencyServices
                 {
                     var androidId = Settings.Secure.GetString(Application.Context.ApplicationContext.ContentResolver, Settings.Secure.AndroidId);
                     // Only the stored UUID's high 64 bits are kept; the low bits come from the
-                    // ANDROID_ID string hash.
-                    UUID uuid = new UUID(UUID.FromString(sr.ReadToEnd()).MostSignificantBits, androidId.GetHashCode());
+                    // ANDROID_ID hash (Java's String.hashCode; .NET's GetHashCode changes per process).
+                    UUID uuid = new UUID(UUID.FromString(sr.ReadToEnd()).MostSignificantBits, androidId.Aggregate(0, (h, c) => h * 31 + c));
                     return uuid.ToString();
                 }
             }

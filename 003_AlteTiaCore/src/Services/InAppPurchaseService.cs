@@ -125,7 +125,7 @@ namespace AlteTia.Core.Services
 				if ( purchase.State == PurchaseState.PaymentPending || purchase.State == PurchaseState.Pending )
 				{
 					var openPurchases = _settings.OpenPurchases;
-					if ( !openPurchases.Contains( identifier ) ) openPurchases.Add( identifier );
+					if ( openPurchases.Add( identifier ) ) _settings.OpenPurchases = openPurchases;
 					_messenger.Publish( new InAppPurchaseResponse( this, false, AppResources.InAppPurchase_ErrorPaymentPending ) );
 					return;
 				}
@@ -199,7 +199,7 @@ namespace AlteTia.Core.Services
 				if ( purchase.State == PurchaseState.PaymentPending || purchase.State == PurchaseState.Pending )
 				{
 					var openPurchases = _settings.OpenPurchases;
-					if ( !openPurchases.Contains( identifier ) ) openPurchases.Add( identifier );
+					if ( openPurchases.Add( identifier ) ) _settings.OpenPurchases = openPurchases;
 					_messenger.Publish( new InAppPurchaseResponse( this, false, AppResources.InAppPurchase_ErrorPaymentPending ) );
 					return;
 				}

@@ -52,7 +52,7 @@ namespace AlteTia.Core.ViewModels
 		private bool _isProgressLoading;
 		private bool _isProgressStoring;
 
-        internal static bool IsLoaded { get; private set; }
+        public static bool IsLoaded { get; private set; }
 
 		public string Title => _titleTabViewModel?.ParentTitle ?? AppResources.CollectableRootPage_Title;
 

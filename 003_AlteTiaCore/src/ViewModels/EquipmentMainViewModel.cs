@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using Newtonsoft.Json;
@@ -43,11 +44,11 @@ namespace AlteTia.Core.ViewModels
         {
             get
             {
-                var all = this.AllData.Length;
+                var all = this.AllData?.Length ?? 0;
                 var digits = all.ToString().Length;
 
                 return string.Format($"{{0:D{digits}}} / {{1:D{digits}}}",
-                    this.AllData.Count(d => d.IsDone), all);
+                    this.AllData?.Count(d => d.IsDone) ?? 0, all);
             }
         }
 
@@ -110,6 +111,21 @@ namespace AlteTia.Core.ViewModels
             }
 
             base.ViewDisappeared();
+        }
+
+        /// <inheritdoc />
+        protected override Task DataLoaded()
+        {
+            // The view may have appeared before the data loaded: it is then set up again with the data.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                if (this._subscriptionToken != null && !this._propertyChangedRegistered)
+                {
+                    this.ViewDisappeared();
+                    this.ViewAppeared();
+                }
+            });
+            return Task.CompletedTask;
         }
 
         /// <inheritdoc />

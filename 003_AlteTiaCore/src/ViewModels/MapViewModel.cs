@@ -1306,14 +1306,14 @@ namespace AlteTia.Core.ViewModels
 
         /// <summary>
         /// Saves the current position under _selectedMap. Nothing is saved before the view has
-        /// loaded, so a default MapPosition cannot overwrite a stored one. Errors are only
-        /// reported.
+        /// loaded its entries (also not when it went to the download page instead), so a default
+        /// MapPosition cannot overwrite a stored one. Errors are only reported.
         /// </summary>
         private void StoreMapPosition()
         {
             try
             {
-                if (_settings.StoreMapPositions && this.IsLoadedInstance)
+                if (_settings.StoreMapPositions && this.IsLoadedInstance && this.MapEntries != null)
                 {
                     var settings = _settings.MapSettings;
                     settings.Positions[_selectedMap] = MapPosition.NewInstance();

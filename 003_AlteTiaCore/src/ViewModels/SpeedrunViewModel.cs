@@ -621,23 +621,21 @@ namespace AlteTia.Core.ViewModels
             // "1.02:03:04.5".
             if (ts.TotalDays > 1)
             {
-                // Convert.ToInt32 rounds instead of truncating, so a fractional total count can
-                // show one unit higher.
                 currentTime = String.Format(
-                    "{0}.{1:D2}:{2:D2}:{3:D2}.{4}", Convert.ToInt32(ts.TotalDays),
+                    "{0}.{1:D2}:{2:D2}:{3:D2}.{4}", (int)ts.TotalDays,
                     ts.Hours, ts.Minutes, ts.Seconds, tenth);
             }
             else if (ts.TotalHours > 1)
             {
                 currentTime = String.Format(
-                    "{0}:{1:D2}:{2:D2}.{3}", Convert.ToInt32(ts.TotalHours),
+                    "{0}:{1:D2}:{2:D2}.{3}", (int)ts.TotalHours,
                     ts.Minutes, ts.Seconds, tenth);
             }
             else
             {
                 // Under an hour, 75.3 s gives "1:15.3".
                 currentTime = String.Format(
-                    "{0}:{1:D2}.{2}", Convert.ToInt32(ts.TotalMinutes),
+                    "{0}:{1:D2}.{2}", (int)ts.TotalMinutes,
                     ts.Seconds, tenth);
             }
 

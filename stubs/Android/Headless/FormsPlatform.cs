@@ -1,5 +1,6 @@
 // The headless Xamarin.Forms platform set up by Forms.Init: platform services on the main loop (RuntimePlatform "Android"),
-// a phone (1080x1920 px, density 2.625), a ticker that runs animations to their end, and empty system resources.
+// a phone (1080x1920 px, density 2.625), a ticker that runs animations to their end, isolated storage in the data folder and
+// empty system resources.
 using System;
 using System.IO;
 using System.Linq;
@@ -60,7 +61,7 @@ namespace Android.Headless
 
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri);
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage headless.");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
             public void OpenUriAction(Uri uri) => Overlay.Opened(uri.ToString());
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
 
@@ -96,6 +97,18 @@ namespace Android.Headless
             }, null, 16, 16);
 
             protected override void DisableTimer() => _timer?.Dispose();
+        }
+
+        // The app's isolated storage: a folder in its data folder.
+        sealed class Store : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ".isolated-storage", path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         sealed class Phone : DeviceInfo

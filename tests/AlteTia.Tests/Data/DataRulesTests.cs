@@ -83,7 +83,7 @@ namespace AlteTia.Tests.Data
         public async Task UpgradesAreLinkedToItemsAndEquipmentFromOtherTables()
         {
             Insert(new Equipment { Key = "bow" }, new Equipment { Key = "big_bow" });
-            Insert(new Item { Key = "feather" });
+            Insert(new Item { Key = "feather", Name = "Bird Feather" });
             Insert(new EquipmentUpgrade { Key = "big_bow", ItemKey = "feather", Amount = 2 }, new EquipmentUpgrade { Key = "big_bow", ItemKey = "bow", Amount = 1 },
                 new EquipmentUpgrade { Key = "big_bow", ItemKey = "unknown", Amount = 1 });
 
@@ -92,6 +92,9 @@ namespace AlteTia.Tests.Data
             Assert.Equal(new[] { "feather", "bow" }, equipment["big_bow"].UpgradeMaterials.Select(u => u.Item.Key));
             Assert.IsType<Equipment>(equipment["big_bow"].UpgradeMaterials[1].Item);
             Assert.Empty(equipment["bow"].UpgradeMaterials);
+            // A search finds equipment by the names of its materials.
+            Assert.True(equipment["big_bow"].DoesMatch("feather"));
+            Assert.False(equipment["bow"].DoesMatch("feather"));
         }
 
         [Fact]

@@ -101,10 +101,11 @@ namespace AlteTia.Core.Model.Data
 
             /// <summary>
             /// Progress is JSON of the form mode to entry key to done flag; a missing mode or entry
-            /// gives false.
+            /// counts as not done.
             /// </summary>
             public override bool IsValid(IAppSettings settings)
             {
+                var done = false;
                 if (!string.IsNullOrEmpty(settings.Progress))
                 {
                     var progress = JsonConvert.DeserializeObject<System.Collections.Generic.IDictionary<string, System.Collections.Generic.IDictionary<string, bool>>>(settings.Progress);
@@ -112,11 +113,11 @@ namespace AlteTia.Core.Model.Data
                     // Only the currently active mode's progress counts.
                     if (progress.ContainsKey(settings.ActiveMode))
                     {
-                        return progress[settings.ActiveMode].ContainsKey(EntryKey) && progress[settings.ActiveMode][EntryKey] == ExpectedDoneValue;
+                        done = progress[settings.ActiveMode].ContainsKey(EntryKey) && progress[settings.ActiveMode][EntryKey];
                     }
                 }
 
-                return false;
+                return done == ExpectedDoneValue;
             }
         }
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
+using PropertyChanged;
 
 namespace AlteTia.Core.Model.Data
 {
@@ -19,6 +20,8 @@ namespace AlteTia.Core.Model.Data
 
 		private bool _isChangingChildElements;
 		private bool _isGettingGroupDoneValue;
+		// The woven equality check would read the getter first and so trip the read guard.
+		[DoNotCheckEquality]
 		public bool IsDone
 		{
 			get

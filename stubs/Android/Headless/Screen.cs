@@ -131,7 +131,8 @@ namespace Android.Headless
             switch (e)
             {
                 case Label l:
-                    n = Text(l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text) ?? n;
+                    var t = l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
+                    n = Text(l.TextType == TextType.Html && t != null ? Plain(t) : t) ?? n;
                     break;
                 case Button b:
                     n = Button(b.Text, ((IButtonController)b).SendClicked);
@@ -165,7 +166,7 @@ namespace Android.Headless
                     break;
                 case WebView w:
                     var html = (w.Source as HtmlWebViewSource)?.Html;
-                    var text = html != null ? WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ")).Trim() : (w.Source as UrlWebViewSource)?.Url;
+                    var text = html != null ? Plain(html) : (w.Source as UrlWebViewSource)?.Url;
                     n.Line = "web: " + (text?.Length > 300 ? text.Substring(0, 300) + "…" : text);
                     break;
                 case Image i:
@@ -394,6 +395,10 @@ namespace Android.Headless
         }
 
         // The texts of a control: its own, its placeholder/title, and those of the nearest sibling (before, then after) showing text.
+        // HTML as the device shows it: the text without tags.
+        static string Plain(string html) =>
+            WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ")).Trim();
+
         static List<string> Labels(Node n)
         {
             var labels = n.Atoms.Concat(new[] { n.Field }).Where(a => !string.IsNullOrEmpty(a)).ToList();

@@ -113,19 +113,6 @@ namespace AlteTia.Tests.Data
         }
 
         [Fact]
-        public void MapConditionReadsTheProgressOfTheActiveModeOnly()
-        {
-            var settings = NewSettings();
-            var progress = new Dictionary<string, IDictionary<string, bool>> { ["First"] = new Dictionary<string, bool> { ["a"] = true }, ["Second"] = new Dictionary<string, bool>() };
-            settings.Progress = JsonConvert.SerializeObject(progress, new BooleanJsonConverter());
-            var map = new Map { ExtensionJson = "{\"TargetMap\":\"dungeon_1\",\"Condition\":{\"Operation\":1,\"Children\":[{\"EntryKey\":\"a\",\"ExpectedDoneValue\":true}]}}" };
-
-            Assert.True(map.Extension.Condition.IsValid(settings));
-            settings.ActiveMode = "Second";
-            Assert.False(map.Extension.Condition.IsValid(settings));
-        }
-
-        [Fact]
         public void EntriesAreGroupedByTheRegionPolygonThatContainsThem()
         {
             var regions = new[] { new RegionFilter { Key = "west", Polygon = "0,0;10,0;10,10;0,10" }, new RegionFilter { Key = "east", Polygon = "10,0;20,0;15,10" } };

@@ -89,6 +89,10 @@ namespace AlteTia.Tests.Rules
             Assert.Equal("overworld", Map(false).MapCoreSetup.MapKey);
             _settings.Progress = "{\"First\":{\"heartpiece_01\":true}}";
             Assert.Equal("dungeon_1", Map(false).MapCoreSetup.MapKey);
+            // Only the active mode's progress counts.
+            _settings.ActiveMode = "Second";
+            Assert.Equal("overworld", Map(false).MapCoreSetup.MapKey);
+            _settings.ActiveMode = "First";
             _settings.Progress = "{\"First\":{\"heartpiece_01\":true,\"bottle_01\":true}}";
             Assert.Equal("overworld", Map(false).MapCoreSetup.MapKey);
         }

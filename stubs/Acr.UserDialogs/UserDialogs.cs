@@ -21,11 +21,10 @@ namespace Acr.UserDialogs
 
     public class ActionSheetOption
     {
-        public ActionSheetOption(string text, Action action = null, string itemIcon = null) { Text = text; Action = action; ItemIcon = itemIcon; }
+        public ActionSheetOption(string text, Action action = null) { Text = text; Action = action; }
 
-        public string Text { get; set; }
-        public Action Action { get; set; }
-        public string ItemIcon { get; set; }
+        public string Text { get; }
+        public Action Action { get; }
     }
 
     public class ActionSheetConfig

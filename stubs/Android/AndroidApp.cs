@@ -45,10 +45,8 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = true)]
     public sealed class MetaDataAttribute : Attribute
     {
-        public MetaDataAttribute(string name) { Name = name; }
-        public string Name { get; }
+        public MetaDataAttribute(string name) { }
         public string Resource { get; set; }
-        public string Value { get; set; }
     }
 
     public class Application : Context
@@ -84,7 +82,7 @@ namespace Android.App
         public Intent Intent { get; set; }
         public string Title { get; set; }
         public Window Window { get; } = new Window();
-        public bool IsFinishing { get; private set; }
+        bool IsFinishing { get; set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) => Application.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         protected virtual void OnStart() => Application.Dispatch(c => c.OnActivityStarted(this));
@@ -154,8 +152,8 @@ namespace Android.App
         }
     }
 
-    public enum DownloadStatus { Pending = 1, Running = 2, Paused = 4, Successful = 8, Failed = 16 }
-    public enum DownloadVisibility { Visible = 0, VisibleNotifyCompleted = 1, Hidden = 2 }
+    public enum DownloadStatus { Successful = 8, Failed = 16 }
+    public enum DownloadVisibility { Visible = 0 }
 
     public class DownloadManager : Java.Lang.Object
     {
@@ -206,7 +204,7 @@ namespace Android.Database
 
 namespace Android.Content
 {
-    public enum TrimMemory { RunningModerate = 5, RunningLow = 10, RunningCritical = 15, UiHidden = 20, Background = 40, Moderate = 60, Complete = 80 }
+    public enum TrimMemory { }
 
     public abstract class Context : Java.Lang.Object
     {
@@ -237,8 +235,7 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(Context pkg, string cls) { ClassName = cls; }
-        public string ClassName { get; }
+        public ComponentName(Context pkg, string cls) { }
     }
 
     public class Intent : Java.Lang.Object
@@ -247,12 +244,10 @@ namespace Android.Content
 
         public Intent(string action, Android.Net.Uri uri, Context packageContext, Type type)
         {
-            Action = action;
             Data = uri;
             Component = type;
         }
 
-        public string Action { get; }
         public Android.Net.Uri Data { get; }
         internal Type Component { get; }
     }
@@ -289,20 +284,16 @@ namespace Android.Content.Res
 
 namespace Android.Content.PM
 {
-    public enum Permission { Denied = -1, Granted = 0 }
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum Permission { Granted = 0 }
+    public enum ScreenOrientation { Portrait = 1 }
     [Flags] public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
-    public enum ComponentEnabledState { Default = 0, Enabled = 1, Disabled = 2 }
+    public enum ComponentEnabledState { Enabled = 1, Disabled = 2 }
     [Flags] public enum ComponentEnableOption { DontKillApp = 1 }
 
-    public class ApplicationInfo : Java.Lang.Object
-    {
-        public string PackageName { get; set; }
-    }
+    public class ApplicationInfo : Java.Lang.Object { }
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
         public int VersionCode { get; set; }
         public string VersionName { get; set; }
     }
@@ -324,10 +315,10 @@ namespace Android.Content.PM
         public void SetComponentEnabledSetting(ComponentName componentName, ComponentEnabledState newState, ComponentEnableOption flags) { }
 
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) =>
-            packageName == Manifest.Value.Package ? new ApplicationInfo { PackageName = packageName } : throw new NameNotFoundException(packageName);
+            packageName == Manifest.Value.Package ? new ApplicationInfo() : throw new NameNotFoundException(packageName);
 
         public PackageInfo GetPackageInfo(string packageName, int flags) =>
-            packageName == Manifest.Value.Package ? new PackageInfo { PackageName = packageName, VersionCode = Manifest.Value.VersionCode, VersionName = Manifest.Value.VersionName } : throw new NameNotFoundException(packageName);
+            packageName == Manifest.Value.Package ? new PackageInfo { VersionCode = Manifest.Value.VersionCode, VersionName = Manifest.Value.VersionName } : throw new NameNotFoundException(packageName);
 
         public class NameNotFoundException : Exception
         {
@@ -352,18 +343,15 @@ namespace Android.Content.PM
     public class ShortcutInfo : Java.Lang.Object
     {
         public string Id { get; private set; }
-        public string ShortLabel { get; private set; }
-        public string LongLabel { get; private set; }
-        public Intent Intent { get; private set; }
 
         public class Builder : Java.Lang.Object
         {
             readonly ShortcutInfo _info;
             public Builder(Context context, string id) { _info = new ShortcutInfo { Id = id }; }
             public Builder SetIcon(Android.Graphics.Drawables.Icon icon) => this;
-            public Builder SetShortLabel(string shortLabel) { _info.ShortLabel = shortLabel; return this; }
-            public Builder SetLongLabel(string longLabel) { _info.LongLabel = longLabel; return this; }
-            public Builder SetIntent(Intent intent) { _info.Intent = intent; return this; }
+            public Builder SetShortLabel(string shortLabel) => this;
+            public Builder SetLongLabel(string longLabel) => this;
+            public Builder SetIntent(Intent intent) => this;
             public ShortcutInfo Build() => _info;
         }
     }

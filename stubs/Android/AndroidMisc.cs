@@ -2,7 +2,6 @@
 // random id kept in the data folder), Views, Widget (a toast shows on the headless screen), Graphics, Webkit, Runtime, Manifest.
 // Native views are never drawn: their members only hold values.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.Content;
@@ -28,8 +27,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
     {
-        readonly Dictionary<string, string> _strings = new Dictionary<string, string>();
-        public void PutString(string key, string value) => _strings[key] = value;
+        public void PutString(string key, string value) { }
     }
 
     public enum BuildVersionCodes { NMr1 = 25, R = 30 }
@@ -97,14 +95,13 @@ namespace Android.Views
 {
     [Flags] public enum WindowManagerFlags { KeepScreenOn = 128 }
     [Flags] public enum GravityFlags { CenterHorizontal = 1, Start = 8388611, End = 8388613 }
-    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
+    public enum LayerType { Software = 1, Hardware = 2 }
 
     public class Window : Java.Lang.Object
     {
-        public WindowManagerFlags Flags { get; private set; }
         public View DecorView { get; } = new View(null);
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
+        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
+        public void ClearFlags(WindowManagerFlags flags) { }
     }
 
     public class ViewTreeObserver : Java.Lang.Object
@@ -255,7 +252,7 @@ namespace Android.Widget
         public int DividerHeight { get; set; }
     }
 
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     public class Toast : Java.Lang.Object
     {
@@ -277,11 +274,8 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public Color(int r, int g, int b, int a) { R = (byte)r; G = (byte)g; B = (byte)b; A = (byte)a; }
+        public Color(int r, int g, int b, int a) { A = (byte)a; }
         public byte A { get; }
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
         public static Color Transparent => new Color(0, 0, 0, 0);
     }
 
@@ -317,15 +311,13 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 
     public class RaiseThrowableEventArgs : EventArgs
     {
-        public RaiseThrowableEventArgs(Exception exception) { Exception = exception; }
-        public Exception Exception { get; }
         public bool Handled { get; set; }
     }
 
@@ -333,9 +325,9 @@ namespace Android.Runtime
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
 
-        internal static bool Raise(Exception exception)
+        internal static bool Raise()
         {
-            var args = new RaiseThrowableEventArgs(exception);
+            var args = new RaiseThrowableEventArgs();
             UnhandledExceptionRaiser?.Invoke(null, args);
             return args.Handled;
         }

@@ -1,2 +1,2 @@
 // Android's launcher for the headless app: everything lives in Android.Headless.Host (stubs/Android).
-return Android.Headless.Host.Run(args);
+Android.Headless.Host.Run(args);

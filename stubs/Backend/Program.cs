@@ -65,4 +65,4 @@ app.MapGet("/{file}.mbtiles", (string file) => Path.Combine(data, "maps", file +
 
 app.Run();
 
-record SyncData(string BundleId, string Code, string Data);
+record SyncData(string Code, string Data);

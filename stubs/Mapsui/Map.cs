@@ -32,8 +32,7 @@ namespace Mapsui.Providers
 
     public interface IFeature
     {
-        IGeometry Geometry { get; set; }
-        ICollection<IStyle> Styles { get; set; }
+        IGeometry Geometry { get; }
         object this[string key] { get; set; }
     }
 
@@ -149,10 +148,7 @@ namespace Mapsui.Styles
 
     public class Offset
     {
-        public Offset(double x, double y) { X = x; Y = y; }
-
-        public double X { get; set; }
-        public double Y { get; set; }
+        public Offset(double x, double y) { }
     }
 
     public class Font
@@ -186,20 +182,14 @@ namespace Mapsui.Styles
         public HorizontalAlignmentEnum HorizontalAlignment { get; set; }
     }
 
+    /// <summary>Hands out ids; nothing is drawn, so the bitmaps are not kept.</summary>
     public class BitmapRegistry
     {
-        readonly List<object> _bitmaps = new List<object>();
+        int _count;
 
         public static BitmapRegistry Instance { get; } = new BitmapRegistry();
 
-        public int Register(object bitmapData)
-        {
-            lock (_bitmaps)
-            {
-                _bitmaps.Add(bitmapData);
-                return _bitmaps.Count - 1;
-            }
-        }
+        public int Register(object bitmapData) => System.Threading.Interlocked.Increment(ref _count) - 1;
     }
 }
 

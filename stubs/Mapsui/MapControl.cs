@@ -61,8 +61,6 @@ namespace Mapsui.UI
 {
     public class TappedEventArgs : EventArgs
     {
-        public TappedEventArgs(Point screenPosition) { ScreenPosition = screenPosition; }
-
         public Point ScreenPosition { get; }
     }
 
@@ -91,9 +89,8 @@ namespace Mapsui.UI.Forms
         public IReadOnlyViewport Viewport => _viewport;
         public INavigator Navigator => _viewport;
 
-        public event EventHandler<TappedEventArgs> SingleTap;
-        public event EventHandler<TappedEventArgs> DoubleTap;
-        public event EventHandler<TappedEventArgs> LongTap;
+        /// <summary>Nothing is tapped headless: these never fire.</summary>
+        public event EventHandler<TappedEventArgs> SingleTap, DoubleTap, LongTap;
 
         /// <summary>Features with a point geometry in visible map-info layers within margin (+ half a symbol) of the position.</summary>
         public MapInfo GetMapInfo(Point screenPosition, int margin = 0)

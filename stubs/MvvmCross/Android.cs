@@ -1,6 +1,5 @@
 // Stand-in for MvvmCross's Android setup, splash screen and Forms activity: the splash builds the setup and runs the app start,
 // the Forms activity loads the Forms application the setup made.
-using System.Reflection;
 using System.Threading.Tasks;
 using Android.OS;
 using MvvmCross.Core;
@@ -14,7 +13,7 @@ namespace MvvmCross.Core
 {
     public static class MvxSetupExtensions
     {
-        public static void RegisterSetupType<TSetup>(this object platformApplication, params Assembly[] assemblies) where TSetup : MvxSetup
+        public static void RegisterSetupType<TSetup>(this object platformApplication) where TSetup : MvxSetup
             => MvxSetup.RegisterSetupType(typeof(TSetup));
     }
 }

@@ -7,14 +7,7 @@ using MvvmCross.Base;
 
 namespace MvvmCross.Commands
 {
-    public interface IMvxCommand : ICommand
-    {
-        void RaiseCanExecuteChanged();
-        void Execute();
-        bool CanExecute();
-    }
-
-    public abstract class MvxCommandBase : IMvxCommand
+    public abstract class MvxCommandBase : ICommand
     {
         private readonly Func<object, bool> _canExecute;
 
@@ -26,8 +19,6 @@ namespace MvvmCross.Commands
         public event EventHandler CanExecuteChanged;
 
         public virtual bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
-
-        public bool CanExecute() => CanExecute(null);
 
         public abstract void Execute(object parameter);
 
@@ -88,7 +79,7 @@ namespace MvvmCross.Commands
         private readonly Func<object, Task> _execute;
         private bool _isRunning;
 
-        protected MvxAsyncCommandBase(Func<object, Task> execute, Func<object, bool> canExecute) : base(canExecute)
+        protected MvxAsyncCommandBase(Func<object, Task> execute) : base(null)
         {
             _execute = execute;
         }
@@ -117,18 +108,12 @@ namespace MvvmCross.Commands
 
     public class MvxAsyncCommand : MvxAsyncCommandBase
     {
-        public MvxAsyncCommand(Func<Task> execute, Func<bool> canExecute = null)
-            : base(_ => execute(), canExecute == null ? null : new Func<object, bool>(_ => canExecute()))
-        {
-        }
+        public MvxAsyncCommand(Func<Task> execute) : base(_ => execute()) { }
     }
 
     public class MvxAsyncCommand<T> : MvxAsyncCommandBase
     {
-        public MvxAsyncCommand(Func<T, Task> execute, Func<T, bool> canExecute = null)
-            : base(p => execute(Cast<T>(p)), canExecute == null ? null : new Func<object, bool>(p => canExecute(Cast<T>(p))))
-        {
-        }
+        public MvxAsyncCommand(Func<T, Task> execute) : base(p => execute(Cast<T>(p))) { }
 
         public Task ExecuteAsync(T parameter) => ExecuteAsync((object)parameter);
     }

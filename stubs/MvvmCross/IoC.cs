@@ -26,18 +26,11 @@ namespace MvvmCross.IoC
     public interface IMvxIoCProvider
     {
         T Resolve<T>() where T : class;
-        object Resolve(Type type);
-        bool CanResolve<T>() where T : class;
-        bool CanResolve(Type type);
         bool TryResolve<T>(out T resolved) where T : class;
         object IoCConstruct(Type type);
         void RegisterSingleton<TInterface>(TInterface theObject) where TInterface : class;
-        void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class;
         void RegisterSingleton(Type tInterface, Func<object> theConstructor);
         void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
-        void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
-        void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface;
-        void RegisterType(Type tInterface, Type tType);
     }
 
     /// <summary>Registrations map a type to a factory; singletons are wrapped in Lazy so they are built once.</summary>
@@ -47,7 +40,7 @@ namespace MvvmCross.IoC
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
-        public object Resolve(Type type)
+        private object Resolve(Type type)
         {
             if (_factories.TryGetValue(type, out var factory))
                 return factory();
@@ -56,13 +49,11 @@ namespace MvvmCross.IoC
             throw new MvxException($"Failed to resolve type {type.FullName}");
         }
 
-        public bool CanResolve<T>() where T : class => CanResolve(typeof(T));
-
-        public bool CanResolve(Type type) => _factories.ContainsKey(type) || IsConstructable(type);
+        private bool CanResolve(Type type) => _factories.ContainsKey(type) || IsConstructable(type);
 
         public bool TryResolve<T>(out T resolved) where T : class
         {
-            resolved = CanResolve<T>() ? Resolve<T>() : null;
+            resolved = CanResolve(typeof(T)) ? Resolve<T>() : null;
             return resolved != null;
         }
 
@@ -79,19 +70,8 @@ namespace MvvmCross.IoC
         public void RegisterSingleton<TInterface>(TInterface theObject) where TInterface : class
             => _factories[typeof(TInterface)] = () => theObject;
 
-        public void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class
-            => RegisterSingleton(typeof(TInterface), theConstructor);
-
         public void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
             => RegisterSingleton(typeof(TInterface), () => IoCConstruct(typeof(TType)));
-
-        public void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
-            => RegisterSingleton((TInterface)IoCConstruct(typeof(TType)));
-
-        public void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
-            => RegisterType(typeof(TInterface), typeof(TType));
-
-        public void RegisterType(Type tInterface, Type tType) => _factories[tInterface] = () => IoCConstruct(tType);
 
         public void RegisterSingleton(Type tInterface, Func<object> theConstructor)
         {

@@ -76,7 +76,7 @@ namespace MvvmCross.Navigation
             => Load(new MvxViewModelInstanceRequest(viewModelType));
 
         public Task<bool> Navigate(IMvxViewModel viewModel, IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default)
-            => Show(new MvxViewModelInstanceRequest(viewModel), viewModel);
+            => Show(new MvxViewModelInstanceRequest(viewModel.GetType()), viewModel);
 
         /// <summary>Follows the first [assembly: MvxNavigation] route whose pattern matches the path.</summary>
         public async Task<bool> Navigate(string path, IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default)

@@ -14,31 +14,24 @@ namespace MvvmCross.Core
     public abstract class MvxSetup
     {
         private static Type _setupType;
-
-        public static MvxSetup Instance { get; private set; }
+        private static MvxSetup _instance;
 
         public static void RegisterSetupType(Type setupType) => _setupType = setupType;
 
-        /// <summary>Creates and initializes the registered (or given) setup once per process; call on the main thread after Forms.Init.</summary>
-        public static MvxSetup EnsureInitialized(Type setupType = null)
+        /// <summary>Creates and initializes the registered setup once per process; call on the main thread after Forms.Init.</summary>
+        public static void EnsureInitialized()
         {
-            if (Instance == null)
-                ((MvxSetup)Activator.CreateInstance(setupType ?? _setupType)).Initialize();
-            return Instance;
+            if (_instance == null)
+                ((MvxSetup)Activator.CreateInstance(_setupType)).Initialize();
         }
 
-        /// <summary>Builds everything afresh (a new container); the setup becomes Instance.</summary>
-        public virtual void Initialize()
+        /// <summary>Builds everything afresh (a new container); this setup counts as the initialized one.</summary>
+        public void Initialize()
         {
-            Instance = this;
+            _instance = this;
             var iocProvider = new MvxIoCProvider();
             Mvx.IoCProvider = iocProvider;
-            iocProvider.RegisterSingleton<IMvxIoCProvider>(iocProvider);
             InitializeFirstChance(iocProvider);
-            CreateLogProvider();
-            var logFactory = CreateLogFactory();
-            if (logFactory != null)
-                iocProvider.RegisterSingleton(logFactory);
             iocProvider.LazyConstructAndRegisterSingleton<IMvxMessenger, MvxMessengerHub>();
             iocProvider.LazyConstructAndRegisterSingleton<IMvxViewModelLoader, MvxViewModelLoader>();
             iocProvider.LazyConstructAndRegisterSingleton<IMvxNavigationService, MvxNavigationService>();
@@ -49,6 +42,7 @@ namespace MvvmCross.Core
 
         protected virtual void InitializeLastChance(IMvxIoCProvider iocProvider) { }
 
+        /// <summary>Overridden by the app; no logging is set up here.</summary>
         protected virtual ILoggerProvider CreateLogProvider() => null;
 
         protected virtual ILoggerFactory CreateLogFactory() => null;
@@ -66,8 +60,6 @@ namespace MvvmCross.Forms.Core
         where TApplication : class, IMvxApplication, new()
         where TFormsApplication : Application, new()
     {
-        public TFormsApplication FormsApplication { get; private set; }
-
         /// <summary>Registers the presenter, runs the application's Initialize(), then creates the Forms application on the main thread.</summary>
         protected override void InitializeLastChance(IMvxIoCProvider iocProvider)
         {
@@ -76,7 +68,7 @@ namespace MvvmCross.Forms.Core
             var application = new TApplication();
             iocProvider.RegisterSingleton<IMvxApplication>(application);
             application.Initialize();
-            MvxMainThread.Run(() => presenter.FormsApplication = FormsApplication = new TFormsApplication());
+            MvxMainThread.Run(() => presenter.FormsApplication = new TFormsApplication());
         }
     }
 }

@@ -57,10 +57,6 @@ namespace MvvmCross.ViewModels
 
     public abstract class MvxViewModel : MvxNotifyPropertyChanged, IMvxViewModel
     {
-        protected MvxViewModel()
-        {
-        }
-
         /// <summary>The running Initialize(), started by the loader.</summary>
         public Task InitializeTask { get; set; }
 
@@ -146,11 +142,6 @@ namespace MvvmCross.ViewModels
     public class MvxViewModelInstanceRequest : MvxViewModelRequest
     {
         public MvxViewModelInstanceRequest(Type viewModelType) : base(viewModelType) { }
-
-        public MvxViewModelInstanceRequest(IMvxViewModel viewModelInstance) : base(viewModelInstance.GetType())
-        {
-            ViewModelInstance = viewModelInstance;
-        }
 
         public IMvxViewModel ViewModelInstance { get; set; }
     }

@@ -10,9 +10,9 @@ namespace MvvmCross.Forms.Views
         IMvxViewModel ViewModel { get; set; }
     }
 
+    /// <summary>Marks the page of TViewModel for the presenter.</summary>
     public interface IMvxPage<TViewModel> : IMvxPage where TViewModel : class, IMvxViewModel
     {
-        new TViewModel ViewModel { get; set; }
     }
 
     internal static class MvxPageLifecycle
@@ -49,9 +49,7 @@ namespace MvvmCross.Forms.Views
 
     public class MvxTabbedPage : TabbedPage, IMvxPage
     {
-        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnPropertyChanged(nameof(ViewModel)); OnViewModelSet(); } }
-
-        protected virtual void OnViewModelSet() { }
+        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set => BindingContext = value; }
 
         protected override void OnAppearing() { base.OnAppearing(); MvxPageLifecycle.Appearing(ViewModel); }
 
@@ -63,19 +61,13 @@ namespace MvvmCross.Forms.Views
         public new TViewModel ViewModel { get => base.ViewModel as TViewModel; set => base.ViewModel = value; }
     }
 
+    /// <summary>Its view model has no lifecycle hooks to call.</summary>
     public class MvxMasterDetailPage : FlyoutPage, IMvxPage
     {
-        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set { BindingContext = value; OnPropertyChanged(nameof(ViewModel)); OnViewModelSet(); } }
-
-        protected virtual void OnViewModelSet() { }
-
-        protected override void OnAppearing() { base.OnAppearing(); MvxPageLifecycle.Appearing(ViewModel); }
-
-        protected override void OnDisappearing() { base.OnDisappearing(); MvxPageLifecycle.Disappearing(ViewModel); }
+        public IMvxViewModel ViewModel { get => BindingContext as IMvxViewModel; set => BindingContext = value; }
     }
 
     public class MvxMasterDetailPage<TViewModel> : MvxMasterDetailPage, IMvxPage<TViewModel> where TViewModel : class, IMvxViewModel
     {
-        public new TViewModel ViewModel { get => base.ViewModel as TViewModel; set => base.ViewModel = value; }
     }
 }

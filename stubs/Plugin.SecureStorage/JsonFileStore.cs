@@ -1,6 +1,5 @@
 // Stand-in helper (Plugin.SecureStorage, Xamarin.Essentials Preferences): string pairs kept in a JSON file in the app's
-// data folder (LocalApplicationData). Read again whenever the path or the file's time changes, so each data folder
-// sees only its own values.
+// data folder (LocalApplicationData), read on every call, so each data folder sees only its own values.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,9 +8,6 @@ using Newtonsoft.Json;
 internal static class JsonFileStore
 {
     static readonly object Gate = new object();
-    static string _path;
-    static DateTime _written;
-    static Dictionary<string, string> _values;
 
     internal static string Get(string file, string key)
     {
@@ -25,21 +21,12 @@ internal static class JsonFileStore
         {
             var values = Load(file);
             if (value == null) values.Remove(key); else values[key] = value;
-            File.WriteAllText(_path, JsonConvert.SerializeObject(values));
-            _written = File.GetLastWriteTimeUtc(_path);
+            File.WriteAllText(PathOf(file), JsonConvert.SerializeObject(values));
         }
     }
 
-    static Dictionary<string, string> Load(string file)
-    {
-        var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), file);
-        var written = File.GetLastWriteTimeUtc(path);
-        if (path != _path || written != _written)
-        {
-            _values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
-            _path = path;
-            _written = written;
-        }
-        return _values;
-    }
+    static string PathOf(string file) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), file);
+
+    static Dictionary<string, string> Load(string file) =>
+        File.Exists(PathOf(file)) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(PathOf(file))) : new Dictionary<string, string>();
 }

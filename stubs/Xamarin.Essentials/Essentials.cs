@@ -34,11 +34,9 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static bool IsMainThread => MainLoop.IsMainThread;
-
         public static void BeginInvokeOnMainThread(Action action)
         {
-            if (IsMainThread)
+            if (MainLoop.IsMainThread)
                 action();
             else
                 MainLoop.Post(action);
@@ -60,41 +58,21 @@ namespace Xamarin.Essentials
 
     public enum ConnectionProfile { Ethernet, WiFi }
 
-    public class ConnectivityChangedEventArgs : EventArgs
-    {
-        public ConnectivityChangedEventArgs(NetworkAccess access, IEnumerable<ConnectionProfile> profiles) { NetworkAccess = access; ConnectionProfiles = profiles; }
-
-        public NetworkAccess NetworkAccess { get; }
-        public IEnumerable<ConnectionProfile> ConnectionProfiles { get; }
-    }
+    public class ConnectivityChangedEventArgs : EventArgs { }
 
     public static class Connectivity
     {
-        static bool _forceOffline;
-
-        /// <summary>Test hook: when true the device has no network, whatever this machine has.</summary>
-        public static bool ForceOffline
-        {
-            get => _forceOffline;
-            set
-            {
-                if (_forceOffline == value)
-                    return;
-                _forceOffline = value;
-                ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
-            }
-        }
-
         public static NetworkAccess NetworkAccess => ConnectionProfiles.Any() ? NetworkAccess.Internet : NetworkAccess.None;
 
         /// <summary>One per non-loopback interface that is up: wireless ones are WiFi, the others Ethernet.</summary>
-        public static IEnumerable<ConnectionProfile> ConnectionProfiles => ForceOffline ? new ConnectionProfile[0] :
+        public static IEnumerable<ConnectionProfile> ConnectionProfiles =>
             NetworkInterface.GetAllNetworkInterfaces()
                 .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 .Select(n => n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? ConnectionProfile.WiFi : ConnectionProfile.Ethernet)
                 .ToList();
 
-        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+        /// <summary>The machine's network is read when asked, not watched: this never fires.</summary>
+        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
     }
 
     public struct DisplayInfo

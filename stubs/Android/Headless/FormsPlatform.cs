@@ -1,6 +1,6 @@
-// The headless Xamarin.Forms platform set up by Forms.Init: platform services on the main loop (RuntimePlatform "Android"),
-// a phone (1080x1920 px, density 2.625), a ticker that runs animations to their end, isolated storage in the data folder and
-// empty system resources.
+// Stand-in for Xamarin.Forms' Android platform services, set up by Forms.Init: the main loop (RuntimePlatform "Android"),
+// a phone (1080x2340 px, density 2.75, as Xamarin.Essentials' DeviceDisplay), a ticker that runs animations to their end,
+// isolated storage in the data folder and empty system resources.
 using System;
 using System.IO;
 using System.Linq;
@@ -113,9 +113,9 @@ namespace Android.Headless
 
         sealed class Phone : DeviceInfo
         {
-            public override Size PixelScreenSize => new Size(1080, 1920);
-            public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 1920 / ScalingFactor);
-            public override double ScalingFactor => 2.625;
+            public override Size PixelScreenSize => new Size(1080, 2340);
+            public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 2340 / ScalingFactor);
+            public override double ScalingFactor => 2.75;
         }
 
         sealed class SystemResources : ISystemResourcesProvider

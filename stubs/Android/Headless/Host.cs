@@ -1,4 +1,4 @@
-// The headless launcher (Android's home screen): makes the data folder, creates the app's [Application] and starts its
+// Stand-in for Android's launcher (the home screen): makes the data folder, creates the app's [Application] and starts its
 // [Activity(MainLauncher = true)] with the optional URL as intent data, then prints the screen and runs commands from stdin.
 using System;
 using System.IO;
@@ -15,34 +15,18 @@ namespace Android.Headless
         static string _dataFolder;
 
         // The app's data folder (its sandbox): ALTETIA_DATA, else <temp>/altetia-app. HOME points to it.
-        public static string DataFolder => _dataFolder ?? (_dataFolder = Environment.GetEnvironmentVariable("ALTETIA_DATA") ?? Path.Combine(Path.GetTempPath(), "altetia-app"));
+        internal static string DataFolder => _dataFolder ?? (_dataFolder = Environment.GetEnvironmentVariable("ALTETIA_DATA") ?? Path.Combine(Path.GetTempPath(), "altetia-app"));
 
-        // The launched app: assembly AlteTia.Droid, or the file named by ALTETIA_APP_ASSEMBLY.
-        public static Assembly AppAssembly { get; private set; }
+        internal static Assembly AppAssembly { get; private set; }
 
-        public static int Run(string[] args)
+        public static void Run(string[] args)
         {
-            Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("HOME", DataFolder);
             Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
             Directory.CreateDirectory(Path.Combine(DataFolder, ".local", "share"));
-            var path = Environment.GetEnvironmentVariable("ALTETIA_APP_ASSEMBLY");
-            try
-            {
-                AppAssembly = path != null ? Assembly.LoadFrom(path) : Assembly.Load("AlteTia.Droid");
-            }
-            catch (Exception e)
-            {
-                Console.Error.WriteLine($"Cannot load the app assembly {path ?? "AlteTia.Droid"}: {e.Message}");
-                return 1;
-            }
+            AppAssembly = Assembly.Load("AlteTia.Droid");
             var types = AppAssembly.GetTypes();
-            var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            if (launcher == null)
-            {
-                Console.Error.WriteLine("The app has no [Activity(MainLauncher = true)].");
-                return 1;
-            }
+            var launcher = types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             MainLoop.Attach();
             var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null) ?? typeof(Application);
             var application = (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
@@ -65,7 +49,6 @@ namespace Android.Headless
                 if (Activity.Stack.Count == 0)
                     break;
             }
-            return 0;
         }
     }
 }

@@ -1,4 +1,4 @@
-// The headless Android main thread (the looper): one thread, one queue, and a SynchronizationContext on it so that await
+// Stand-in for Android's main thread (the looper): one thread, one queue, and a SynchronizationContext on it so that await
 // continuations come back to it.
 // RunUntilIdle runs the queued work on the calling main thread and returns when the app is idle:
 //   - no work was queued or run for 300 ms, and
@@ -45,7 +45,7 @@ namespace Android.Headless
             SynchronizationContext.SetSynchronizationContext(Context);
         }
 
-        public static void RunUntilIdle()
+        internal static void RunUntilIdle()
         {
             if (!IsMainThread)
                 throw new InvalidOperationException("RunUntilIdle must run on the main thread.");
@@ -86,7 +86,7 @@ namespace Android.Headless
             catch (Exception e)
             {
                 Console.Error.WriteLine(e);
-                if (!AndroidEnvironment.Raise(e))
+                if (!AndroidEnvironment.Raise())
                     Overlay.Note("error: " + e.Message);
             }
         }

@@ -1,4 +1,4 @@
-// What is drawn above the app on the headless screen: dialogs (shown by the dialog stand-ins, answered by the next command),
+// Stand-in for what Android draws above the app on the screen: dialogs (shown by the dialog stand-ins, answered by the next command),
 // and one-time lines: what was opened (browser, launcher, share, e-mail, clipboard), toasts and errors. Callable from any thread.
 using System;
 using System.Collections.Generic;
@@ -9,8 +9,6 @@ namespace Android.Headless
     {
         public string Title;
         public string Message;
-        public string InputPlaceholder;
-        public string InputText;
         public IList<string> Buttons = new List<string>();
         public Action<string> OnButton;
     }
@@ -26,7 +24,7 @@ namespace Android.Headless
         public static void ShowDialog(OverlayDialog dialog) { lock (Gate) OpenDialogs.Add(dialog); }
         public static void CloseDialog(OverlayDialog dialog) { lock (Gate) OpenDialogs.Remove(dialog); }
         public static void Opened(string what) => Note("opened: " + what);
-        public static void Toast(string text) => Note("toast: " + text);
+        internal static void Toast(string text) => Note("toast: " + text);
 
         internal static void Note(string line) { lock (Gate) Notes.Add(line); }
 

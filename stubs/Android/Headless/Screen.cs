@@ -1,4 +1,4 @@
-// The headless screen: what the shown pages display, as plain text, and the commands that act on it as a finger would.
+// Stand-in for the device's screen: what the shown pages display, as plain text, and the commands that act on it as a finger would.
 // Shown pages: Application.MainPage, or the top of its modal stack; inside it FlyoutPage shows its Detail (its Flyout while
 // the menu is open), NavigationPage and TabbedPage their CurrentPage. When the shown pages change, the ones that went get
 // SendDisappearing (innermost first) and the new ones SendAppearing (outermost first); a FlyoutPage's Flyout counts as shown.
@@ -110,8 +110,6 @@ namespace Android.Headless
                 if (!string.IsNullOrEmpty(d.Title))
                     node.Atoms.Add(d.Title);
                 Add(node, Text(d.Message));
-                if (d.InputPlaceholder != null)
-                    Add(node, Field(new Node(), d.InputPlaceholder, d.InputText, t => d.InputText = t));
                 var buttons = new Node { Join = int.MaxValue };
                 foreach (var text in d.Buttons)
                     Add(buttons, Button(text, () => { d.OnButton?.Invoke(text); Overlay.CloseDialog(d); }));
@@ -394,11 +392,11 @@ namespace Android.Headless
             return lines;
         }
 
-        // The texts of a control: its own, its placeholder/title, and those of the nearest sibling (before, then after) showing text.
         // HTML as the device shows it: the text without tags.
         static string Plain(string html) =>
             WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ")).Trim();
 
+        // The texts of a control: its own, its placeholder/title, and those of the nearest sibling (before, then after) showing text.
         static List<string> Labels(Node n)
         {
             var labels = n.Atoms.Concat(new[] { n.Field }).Where(a => !string.IsNullOrEmpty(a)).ToList();
@@ -475,12 +473,6 @@ namespace Android.Headless
                             if (target != null)
                                 return;
                         }
-                    var prompt = verb == "type" ? Overlay.Dialogs.LastOrDefault(d => d.InputPlaceholder != null) : null;
-                    if (prompt != null)
-                    {
-                        prompt.InputText = rest;
-                        return;
-                    }
                     break;
                 default:
                     Overlay.Note("unknown command: " + verb + " (show, tap, type, toggle, pick, menu, back, quit)");

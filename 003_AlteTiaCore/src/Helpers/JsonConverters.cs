@@ -6,14 +6,13 @@ using AlteTia.Core.Model.Data;
 namespace AlteTia.Core.Helpers
 {
     /// <summary>
-    /// Writes progress flags as JSON booleans; reads true/false, 0/1 and "true"/"false".
+    /// Writes progress flags as JSON booleans.
     /// </summary>
     public class BooleanJsonConverter : JsonConverter
     {
         public override bool CanConvert(Type objectType) => objectType == typeof(bool);
 
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-            => Convert.ToBoolean(reader.Value, System.Globalization.CultureInfo.InvariantCulture);
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => throw new NotSupportedException();
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue((bool)value);
     }

@@ -1,7 +1,6 @@
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using AlteTia.Core.ViewModels;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace AlteTia.Core.Pages
@@ -15,10 +14,6 @@ namespace AlteTia.Core.Pages
     {
         public SpeedrunLeaderboardRootPage()
         {
-            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android)
-            {
-                On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
-            }
             InitializeComponent();
         }
     }

@@ -21,14 +21,12 @@ namespace AlteTia.Core.Repositories
     public interface IGuideDatabaseRepository : IDatabaseRepository<Guide>
     {
         int Count();
-        Task<int> CountAsync();
     }
 
     public interface IImageDatabaseRepository : IDatabaseRepository<ImageEntry>
     {
         ImageEntry GetFirstMatchingEntry(Expression<Func<ImageEntry, bool>> predExpr);
         TEntry GetFirstMatchingEntry<TEntry>(Expression<Func<TEntry, bool>> predExpr) where TEntry : class, new();
-        Task<ImageEntry> GetFirstMatchingEntryAsync(Expression<Func<ImageEntry, bool>> predExpr);
     }
 
     public interface IItemDatabaseRepository : IDatabaseRepository<Item> { }
@@ -38,13 +36,11 @@ namespace AlteTia.Core.Repositories
         string OverworldTypeKey { get; }
         string DungeonTypeKey { get; }
         IEnumerable<string> GetAllDownloadTags();
-        Task<IEnumerable<string>> GetAllDownloadTagsAsync();
     }
 
     public interface IMapEntryDatabaseRepository : IDatabaseRepository<MapEntry>
     {
         IEnumerable<MapEntry> GetAllUnfiltered();
-        Task<IEnumerable<MapEntry>> GetAllUnfilteredAsync();
         void StoreUserEntry(MapEntry entry);
         void RemoveUserEntry(MapEntry entry);
         IEnumerable<MapEntry> GetUserEntries();
@@ -65,8 +61,6 @@ namespace AlteTia.Core.Repositories
     {
         Mode GetDefault();
         Mode GetByKey(string key);
-        Task<Mode> GetDefaultAsync();
-        Task<Mode> GetByKeyAsync(string key);
     }
 
     public interface ITipsAndTricksDatabaseRepository : IDatabaseRepository<TipsAndTricks> { }

@@ -19,24 +19,13 @@ namespace AlteTia.Core.ViewModels
     /// </summary>
     public class InAppPurchasingSubscriptionViewModel : InAppPurchasingUnlockViewModel
     {
-        private bool _showInfo;
-        private SubscriptionPlan[] _subscriptions;
-
         public override PurchasableProduct[] Products => HostViewModel?.SubscriptionProducts;
 
-        public SubscriptionPlan[] Subscriptions
-        {
-            get => _subscriptions;
-            private set { _subscriptions = value; RaisePropertyChanged(() => Subscriptions); RaisePropertyChanged(() => SubscriptionTerms); }
-        }
+        public SubscriptionPlan[] Subscriptions { get; private set; }
 
         public string SubscriptionTerms => string.Join("<br /><br />", Subscriptions?.Select(s => $"<b>{s.Name}</b><br />{s.Description}") ?? Array.Empty<string>());
 
-        public bool ShowInfo
-        {
-            get => _showInfo;
-            private set { _showInfo = value; RaisePropertyChanged(() => ShowInfo); }
-        }
+        public bool ShowInfo { get; private set; }
 
         public MvxAsyncCommand<SubscriptionPlan> SubscribeCommand { get; }
         public MvxCommand<SelectablePurchasableProduct> ToggleRadioButtonCommand { get; }

@@ -24,23 +24,9 @@ namespace AlteTia.Core.ViewModels
 
         public override PurchasableProduct[] Products => HostViewModel?.TipProducts;
 
-        public bool ListAsSponsor
-        {
-            get => _settings.ListAsSponsor;
-            set { _settings.ListAsSponsor = value; RaisePropertyChanged(() => ListAsSponsor); }
-        }
-
-        public string Name
-        {
-            get => _settings.SponsorName;
-            set { _settings.SponsorName = value; RaisePropertyChanged(() => Name); }
-        }
-
-        public string Mail
-        {
-            get => _settings.SponsorMail;
-            set { _settings.SponsorMail = value; RaisePropertyChanged(() => Mail); }
-        }
+        public bool ListAsSponsor { get => _settings.ListAsSponsor; set => _settings.ListAsSponsor = value; }
+        public string Name { get => _settings.SponsorName; set => _settings.SponsorName = value; }
+        public string Mail { get => _settings.SponsorMail; set => _settings.SponsorMail = value; }
 
         public MvxCommand<CheckBox> ToggleCheckboxCommand { get; }
 
@@ -71,7 +57,7 @@ namespace AlteTia.Core.ViewModels
         protected override Task OnPurchaseStarted(PurchasableProduct product, out bool abort, out string message)
         {
             message = !ListAsSponsor ? null
-                : string.IsNullOrWhiteSpace(Mail) || !InAppPurchasingViewModel.IsValidMail(Mail) ? AppResources.InAppPurchasingViewModel_Sponsor_InvalidMail
+                : !InAppPurchasingViewModel.IsValidMail(Mail) ? AppResources.InAppPurchasingViewModel_Sponsor_InvalidMail
                 : string.IsNullOrWhiteSpace(Name) ? AppResources.InAppPurchasingViewModel_Sponsor_InvalidName
                 : null;
             abort = message != null;

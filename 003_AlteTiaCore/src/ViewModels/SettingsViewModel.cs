@@ -48,21 +48,11 @@ namespace AlteTia.Core.ViewModels
             {
                 _settings.KeepScreenActive = value;
                 _coreService.DisableSleepmode(value);
-                RaisePropertyChanged(() => KeepScreenActive);
             }
         }
 
-        public bool ShowChecklistSummary
-        {
-            get => _settings.ShowChecklistSummary;
-            set { _settings.ShowChecklistSummary = value; RaisePropertyChanged(() => ShowChecklistSummary); }
-        }
-
-        public bool UseCloudSync
-        {
-            get => _settings.UseCloudSync;
-            set { _settings.UseCloudSync = value; RaisePropertyChanged(() => UseCloudSync); }
-        }
+        public bool ShowChecklistSummary { get => _settings.ShowChecklistSummary; set => _settings.ShowChecklistSummary = value; }
+        public bool UseCloudSync { get => _settings.UseCloudSync; set => _settings.UseCloudSync = value; }
 
         public MvxCommand ChooseLanguageCommand { get; }
         public MvxCommand ChooseThemeCommand { get; }

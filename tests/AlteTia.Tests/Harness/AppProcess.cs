@@ -5,6 +5,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 
 namespace AlteTia.Tests.Harness
 {
@@ -14,6 +16,10 @@ namespace AlteTia.Tests.Harness
     public sealed class AppProcess : IDisposable
     {
         static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
+
+        /// <summary>The servers on a closed loopback port: nothing leaves the machine.</summary>
+        public static readonly Dictionary<string, string> Offline = new Dictionary<string, string> { ["ALTETIA_SERVER"] = "http://127.0.0.1:9/" };
+
         readonly Process _process;
         readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
         readonly StringBuilder _errors = new StringBuilder();
@@ -28,7 +34,7 @@ namespace AlteTia.Tests.Harness
             if (url != null)
                 info.ArgumentList.Add(url);
             info.Environment["ALTETIA_DATA"] = DataFolder;
-            foreach (var pair in environment ?? new Dictionary<string, string>())
+            foreach (var pair in environment ?? Offline)
                 info.Environment[pair.Key] = pair.Value;
             _process = Process.Start(info);
             _process.OutputDataReceived += (s, e) => { if (e.Data != null) _lines.Add(e.Data); else _lines.CompleteAdding(); };
@@ -50,6 +56,44 @@ namespace AlteTia.Tests.Harness
             _process.StandardInput.WriteLine(command);
             _process.StandardInput.Flush();
             return Screen = ReadScreen(command);
+        }
+
+        /// <summary>Starts the app (offline unless the environment says otherwise) and answers the start prompts.</summary>
+        public static AppProcess Home(IDictionary<string, string> environment = null, string dataFolder = null)
+        {
+            var app = new AppProcess(null, dataFolder, environment);
+            app.AnswerPrompts();
+            return app;
+        }
+
+        /// <summary>Opens the menu and taps the entry.</summary>
+        public string Open(string entry)
+        {
+            Send("menu");
+            return Send("tap " + entry);
+        }
+
+        /// <summary>The id in the share link (Information, Share app).</summary>
+        public string ShareLinkId()
+        {
+            Open("Information");
+            var link = System.Text.RegularExpressions.Regex.Match(Send("tap Share app"), "https://apps\\.example/altetia/\\?id=([0-9a-f-]{36})");
+            return link.Success ? link.Groups[1].Value : throw new InvalidOperationException("No share link:\n" + Screen);
+        }
+
+        /// <summary>The values stored in a data folder's file (.local/share/preferences.json, securestorage.json); empty while there is none.</summary>
+        public static JObject StoredIn(string dataFolder, string file = "preferences.json") =>
+            Path.Combine(dataFolder, ".local", "share", file) is var path && File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+
+        public JObject Stored(string file = "preferences.json") => StoredIn(DataFolder, file);
+
+        /// <summary>Waits until the app's secure storage holds the text; fails after 20 s.</summary>
+        public void WaitSecureStorage(string text)
+        {
+            var path = Path.Combine(DataFolder, ".local", "share", "securestorage.json");
+            for (var deadline = DateTime.UtcNow.AddSeconds(20); !(File.Exists(path) && File.ReadAllText(path).Contains(text)); Thread.Sleep(100))
+                if (DateTime.UtcNow > deadline)
+                    throw new TimeoutException($"'{text}' not in the secure storage.\nErrors:\n{Errors}");
         }
 
         /// <summary>Sends "show" until the screen contains the text; fails after the given seconds.</summary>

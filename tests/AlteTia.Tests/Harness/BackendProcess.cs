@@ -46,6 +46,9 @@ namespace AlteTia.Tests.Harness
         /// <summary>The environment that points the app at this server.</summary>
         public Dictionary<string, string> Environment => new Dictionary<string, string> { ["ALTETIA_SERVER"] = Url };
 
+        /// <summary>Counts the referrals for the share link's id (its affiliates.json).</summary>
+        public void Refer(string id, int count) => File.WriteAllText(Path.Combine(DataFolder, "affiliates.json"), $"{{\"{id}\": {count}}}");
+
         static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using AlteTia.Core.Repositories;
 using AlteTia.Core.ViewModels;
 using AlteTia.Tests.Harness;
@@ -18,54 +16,20 @@ namespace AlteTia.Tests.Jobs
     /// </summary>
     public sealed class AccountTests : IDisposable
     {
-        // A closed loopback port: nothing leaves the machine.
-        private static readonly Dictionary<string, string> Offline = new Dictionary<string, string> { ["ALTETIA_SERVER"] = "http://127.0.0.1:9/" };
-
         private const string PushData = "[{\"ID\":\"a\",\"Title\":\"Old news\",\"Message\":\"First line\",\"Received\":\"2026-01-02T10:00:00\",\"Sticky\":true}," +
             "{\"ID\":\"b\",\"Title\":\"Fresh news\",\"Message\":\"Update is out\",\"Received\":\"2026-03-04T10:00:00\",\"CustomData\":{\"extended\":\"More text\"}}]";
 
-        private static AppProcess Start(Dictionary<string, string> environment, string data = null)
-        {
-            var app = new AppProcess(dataFolder: data, environment: environment);
-            app.AnswerPrompts();
-            return app;
-        }
+        private readonly TempFolder _data = new TempFolder();
 
-        private static string Open(AppProcess app, string entry)
-        {
-            app.Send("menu");
-            return app.Send("tap " + entry);
-        }
-
-        private static JObject Stored(AppProcess app, string file) =>
-            Path.Combine(app.DataFolder, ".local", "share", file) is var path && File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
-
-        private readonly List<string> _folders = new List<string>();
-
-        public void Dispose() => _folders.Where(Directory.Exists).ToList().ForEach(f => Directory.Delete(f, true));
-
-        /// <summary>A data folder of this test, with the given file in it.</summary>
-        private string Folder(string file = ".keep", string content = "")
-        {
-            var data = Path.Combine(Path.GetTempPath(), "altetia-account-" + Guid.NewGuid().ToString("N"));
-            _folders.Add(data);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, file)));
-            File.WriteAllText(Path.Combine(data, file), content);
-            return data;
-        }
-
-        private static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 100 && !done(); i++)
-                Thread.Sleep(100);
-        }
+        public void Dispose() => _data.Dispose();
 
         [Fact]
         public void PushMessagesListPinnedFirstSearchAndOpen()
         {
-            using (var app = Start(Offline, Folder("Documents/push_data.json", PushData)))
+            _data.Write("Documents/push_data.json", PushData);
+            using (var app = AppProcess.Home(dataFolder: _data.Path))
             {
-                var list = Open(app, "Messages");
+                var list = app.Open("Messages");
                 Assert.True(list.IndexOf("Old news") < list.IndexOf("Fresh news"), list);
                 Assert.DoesNotContain("Old news", app.Send("type Search update"));
                 Assert.Contains("Fresh news", app.Screen);
@@ -78,11 +42,9 @@ namespace AlteTia.Tests.Jobs
         [Fact]
         public void PushMessagesPinAndDeleteRewriteTheStore()
         {
-            var home = Folder("Documents/push_data.json", PushData.Replace("true", "false"));
-            var oldHome = Environment.GetEnvironmentVariable("HOME");
-            Environment.SetEnvironmentVariable("HOME", home);
-            try
+            using (var home = new TempFolder(home: true))
             {
+                var file = home.Write("Documents/push_data.json", PushData.Replace("true", "false"));
                 var messenger = new MvxMessengerHub();
                 var viewModel = new PushMessageHistoryViewModel(Acr.UserDialogs.UserDialogs.Instance, messenger, null, new PushDataFileRepository(messenger));
                 viewModel.ViewAppeared();
@@ -91,13 +53,9 @@ namespace AlteTia.Tests.Jobs
                 viewModel.ToggleStickyCommand.Execute(viewModel.Data[1]);
                 Assert.Equal(new[] { "Old news", "Fresh news" }, viewModel.Data.Select(d => d.Title));
                 viewModel.DeleteCommand.Execute(viewModel.Data[1]);
-                var stored = JArray.Parse(File.ReadAllText(Path.Combine(home, "Documents", "push_data.json"))).Single();
+                var stored = JArray.Parse(File.ReadAllText(file)).Single();
                 Assert.Equal(("Old news", true), ((string)stored["Title"], (bool)stored["Sticky"]));
                 Assert.Single(viewModel.Data);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HOME", oldHome);
             }
         }
 
@@ -107,21 +65,21 @@ namespace AlteTia.Tests.Jobs
             using (var backend = new BackendProcess())
             {
                 string code;
-                using (var app = Start(backend.Environment))
+                using (var app = AppProcess.Home(backend.Environment))
                 {
                     app.Send("toggle Piece of Heart 3");
-                    Open(app, "Settings");
+                    app.Open("Settings");
                     app.Send("tap Cross-platform sync");
                     code = Regex.Match(app.Send("tap Upload"), "Your sync ID is ([A-Z0-9-]+)\\.").Groups[1].Value;
                     Assert.Matches("^[A-Z0-9]{5}-[A-Z0-9]{5}$", code);
                     app.Send("tap OK");
-                    Assert.Equal(code, (string)Stored(app, "preferences.json")["CrossPlatformSyncID"]);
+                    Assert.Equal(code, (string)app.Stored()["CrossPlatformSyncID"]);
                 }
                 Assert.True(File.Exists(Path.Combine(backend.DataFolder, "cloudsync", code.Replace("-", "") + ".txt")));
 
-                using (var app = Start(backend.Environment))
+                using (var app = AppProcess.Home(backend.Environment))
                 {
-                    Open(app, "Settings");
+                    app.Open("Settings");
                     app.Send("tap Cross-platform sync");
                     app.Send("type Sync ID NOSUCH12345");
                     Assert.Contains("unknown code", app.Send("tap Download"));
@@ -129,8 +87,8 @@ namespace AlteTia.Tests.Jobs
                     Assert.Contains("Sync ID: " + code, app.Send("type Sync ID " + code.Replace("-", "").ToLower()));
                     Assert.Contains("Your progress was restored.", app.Send("tap Download"));
                     app.Send("tap OK");
-                    Assert.Contains("\"heartpiece_01\":true", (string)Stored(app, "preferences.json")["Progress"]);
-                    Assert.Contains("- Piece of Heart 3 (x)", Open(app, "Checklists"));
+                    Assert.Contains("\"heartpiece_01\":true", (string)app.Stored()["Progress"]);
+                    Assert.Contains("- Piece of Heart 3 (x)", app.Open("Checklists"));
                 }
             }
         }
@@ -138,9 +96,9 @@ namespace AlteTia.Tests.Jobs
         [Fact]
         public void StoreListsProductsButNoPurchaseGoesThroughOffline()
         {
-            using (var app = Start(Offline))
+            using (var app = AppProcess.Home())
             {
-                var store = Open(app, "In-app purchases");
+                var store = app.Open("In-app purchases");
                 Assert.Contains("tabs: [Subscriptions]* [Unlocks] [Tips]", store);
                 Assert.Contains("Yearly: 0.99 €", store);
                 app.Send("tap Subscribe");
@@ -157,7 +115,7 @@ namespace AlteTia.Tests.Jobs
                 var menu = app.Send("menu");
                 Assert.Equal(2, Regex.Matches(menu, "🔒 Locked").Count);
                 Assert.DoesNotContain("- Messages", menu);
-                Assert.Null(Stored(app, "securestorage.json")["PurchasedUnlocks"]);
+                Assert.Null(app.Stored("securestorage.json")["PurchasedUnlocks"]);
 
                 // The sponsor list needs the server.
                 app.Send("tap Sponsors");
@@ -170,17 +128,17 @@ namespace AlteTia.Tests.Jobs
         {
             var product = "com.zalvavex.altetia.subfullunlock.yearly";
             var receipt = new JObject { ["bundleId"] = "com.ZalvaVex.AlteTia", ["signedData"] = "{}", ["signature"] = "s", ["productId"] = product, ["transactionId"] = "t" };
-            var data = Folder(".local/share/securestorage.json", new JObject
+            _data.Write(".local/share/securestorage.json", new JObject
             {
                 ["IsAboUnlock"] = "True", ["RemoveAds"] = "True",
                 ["PurchasedUnlocks"] = "[\"unlock:all\",\"mode:Second\",\"viewModel:GuideSelectionViewModel\",\"viewModel:TipsAndTricksViewModel\"]",
                 ["UnlockVerifyData"] = new JObject { [product] = receipt.ToString() }.ToString()
             }.ToString());
             using (var backend = new BackendProcess())
-            using (var app = Start(backend.Environment, data))
+            using (var app = AppProcess.Home(backend.Environment, _data.Path))
             {
-                Until(() => (string)Stored(app, "securestorage.json")["IsAboUnlock"] == "False");
-                var stored = Stored(app, "securestorage.json");
+                app.WaitSecureStorage("\"IsAboUnlock\":\"False\"");
+                var stored = app.Stored("securestorage.json");
                 Assert.Equal(new[] { "False", "False", "[]" }, new[] { "IsAboUnlock", "RemoveAds", "PurchasedUnlocks" }.Select(k => (string)stored[k]));
             }
         }
@@ -189,9 +147,9 @@ namespace AlteTia.Tests.Jobs
         public void SponsorsRankFromTheServerAndTheFormChecksTheMail()
         {
             using (var backend = new BackendProcess())
-            using (var app = Start(backend.Environment))
+            using (var app = AppProcess.Home(backend.Environment))
             {
-                var thisApp = Open(app, "Sponsors");
+                var thisApp = app.Open("Sponsors");
                 Assert.Contains("- 1 Mira Holt 2 purchases", thisApp);
                 Assert.DoesNotContain("Ida Sommer", thisApp);
                 Assert.Contains("- 1 Ida Sommer 1 purchases", app.Send("tap All apps"));
@@ -206,7 +164,7 @@ namespace AlteTia.Tests.Jobs
                 app.Send("type E-mail al@example.org");
                 app.Send("tap Buy");
                 app.WaitFor("The purchase was not completed.");
-                Assert.Equal("al@example.org", (string)Stored(app, "preferences.json")["SponsorMail"]);
+                Assert.Equal("al@example.org", (string)app.Stored()["SponsorMail"]);
                 Assert.False(File.Exists(Path.Combine(backend.DataFolder, "sponsoring.log")));
             }
         }
@@ -214,32 +172,30 @@ namespace AlteTia.Tests.Jobs
         [Fact]
         public void ShareLinkCarriesTheIdentifierAndReferralsUnlock()
         {
-            var data = Folder();
-            string id;
             using (var backend = new BackendProcess())
             {
-                using (var app = Start(backend.Environment, data))
+                string id;
+                using (var app = AppProcess.Home(backend.Environment, _data.Path))
                 {
-                    Open(app, "Information");
-                    id = Regex.Match(app.Send("tap Share app"), "https://apps\\.example/altetia/\\?id=([0-9a-f-]{36})").Groups[1].Value;
+                    id = app.ShareLinkId();
                     Assert.Contains("opened: clipboard: https://apps.example/altetia/?id=" + id, app.Send("tap Copy link"));
                     Assert.Matches("opened: share: .*" + id, app.Send("tap Share"));
                 }
 
                 // 10 referrals open the locked features from the next start on, 20 also remove the ads.
-                File.WriteAllText(Path.Combine(backend.DataFolder, "affiliates.json"), $"{{\"{id}\": 10}}");
-                using (var app = Start(backend.Environment, data))
+                backend.Refer(id, 10);
+                using (var app = AppProcess.Home(backend.Environment, _data.Path))
                 {
-                    Until(() => Stored(app, "securestorage.json")["PurchasedUnlocks"] != null);
-                    Assert.Contains("[ad]", Open(app, "Statistics"));
-                    Assert.Null(Stored(app, "securestorage.json")["RemoveAds"]);
+                    app.WaitSecureStorage("mode:Second");
+                    Assert.Contains("[ad]", app.Open("Statistics"));
+                    Assert.Null(app.Stored("securestorage.json")["RemoveAds"]);
                 }
 
-                File.WriteAllText(Path.Combine(backend.DataFolder, "affiliates.json"), $"{{\"{id}\": 20}}");
-                using (var app = Start(backend.Environment, data))
+                backend.Refer(id, 20);
+                using (var app = AppProcess.Home(backend.Environment, _data.Path))
                 {
                     Assert.DoesNotContain("Locked", app.Send("menu"));
-                    Until(() => Stored(app, "securestorage.json")["RemoveAds"] != null);
+                    app.WaitSecureStorage("RemoveAds");
                     Assert.DoesNotContain("[ad]", app.Send("tap Statistics"));
                 }
             }
@@ -249,9 +205,9 @@ namespace AlteTia.Tests.Jobs
         public void HelpAsksForTheFaqOnceAndBugReportsReachTheServer()
         {
             using (var backend = new BackendProcess())
-            using (var app = Start(backend.Environment))
+            using (var app = AppProcess.Home(backend.Environment))
             {
-                Assert.Contains("[Open FAQ] [I still need help]", Open(app, "Help"));
+                Assert.Contains("[Open FAQ] [I still need help]", app.Open("Help"));
                 app.Send("tap I still need help");
                 var ticket = Regex.Match(app.Send("tap Report a bug"), "opened: https://helpdesk\\.example/bugreport/\\?appName=AlteTia&appVersion=1\\.0&.*&ticketID=([A-Z0-9]{8})").Groups[1].Value;
                 var report = JObject.Parse(File.ReadAllLines(Path.Combine(backend.DataFolder, "support.log")).Aggregate((a, b) => a + b));
@@ -260,16 +216,16 @@ namespace AlteTia.Tests.Jobs
                 Assert.Contains("opened: https://helpdesk.example/contact/?subject=AlteTia (1.0)", app.Send("tap Contact form"));
                 Assert.Contains("opened: mailto:support@helpdesk.example", app.Send("tap E-mail"));
                 Assert.Contains("opened: https://helpdesk.example/faq", app.Send("tap FAQ"));
-                Assert.DoesNotContain("[Open FAQ]", Open(app, "Information") + Open(app, "Help"));
+                Assert.DoesNotContain("[Open FAQ]", app.Open("Information") + app.Open("Help"));
             }
         }
 
         [Fact]
         public void InformationShowsVersionUsedSoftwareAndLegalTexts()
         {
-            using (var app = Start(Offline))
+            using (var app = AppProcess.Home())
             {
-                Assert.Contains("AlteTia\n1.0\n", Open(app, "Information"));
+                Assert.Contains("AlteTia\n1.0\n", app.Open("Information"));
                 Assert.Contains("opened: https://play.google.com/store/apps/developer?id=", app.Send("tap More from the developer"));
                 app.Send("tap Settings");
                 var software = app.Send("tap Used software");
@@ -289,12 +245,11 @@ namespace AlteTia.Tests.Jobs
         [Fact]
         public void SettingsAreStoredAndDeletionsAskFirst()
         {
-            var data = Folder("Documents/overworld.mbtiles", "tiles");
-            var map = Path.Combine(data, "Documents", "overworld.mbtiles");
-            using (var app = Start(Offline, data))
+            var map = _data.Write("Documents/overworld.mbtiles", "tiles");
+            using (var app = AppProcess.Home(dataFolder: _data.Path))
             {
                 app.Send("toggle Piece of Heart 3");
-                Open(app, "Settings");
+                app.Open("Settings");
                 app.Send("toggle Keep screen on");
                 app.Send("toggle Checklist summary");
                 app.Send("tap Theme");
@@ -304,7 +259,7 @@ namespace AlteTia.Tests.Jobs
                 app.Send("tap Language");
                 Assert.Contains("[dialog] Restart required", app.Send("tap Deutsch"));
                 app.Send("tap OK");
-                var preferences = Stored(app, "preferences.json");
+                var preferences = app.Stored();
                 Assert.Equal(new[] { "True", "False", "Light", "1.5", "de" },
                     new[] { "KeepScreenActive", "ShowChecklistSummary", "SelectedAppTheme", "FlowColumnWidth", "SelectedLanguage" }.Select(k => (string)preferences[k]));
 
@@ -317,15 +272,15 @@ namespace AlteTia.Tests.Jobs
                 app.Send("tap Delete progress");
                 app.Send("tap Delete progress only");
                 app.Send("tap Yes");
-                Assert.Equal("{}", (string)Stored(app, "preferences.json")["Progress"]);
+                Assert.Equal("{}", (string)app.Stored()["Progress"]);
                 app.Send("tap Delete user markers");
                 app.Send("tap Yes");
-                Assert.Equal("[]", (string)Stored(app, "preferences.json")["UserMarkers"]);
+                Assert.Equal("[]", (string)app.Stored()["UserMarkers"]);
 
                 app.Send("tap Data privacy");
                 app.Send("toggle Allow personalized ads");
                 app.Send("tap Save");
-                Assert.Equal("False", (string)Stored(app, "preferences.json")["AllowPersonalizedAds"]);
+                Assert.Equal("False", (string)app.Stored()["AllowPersonalizedAds"]);
                 app.Send("tap Restore purchases");
                 app.WaitFor("Your purchases could not be restored.");
             }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using AlteTia.Tests.Harness;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -14,30 +10,18 @@ namespace AlteTia.Tests.Jobs
     /// </summary>
     public sealed class ContentTests
     {
-        // A closed loopback port: nothing leaves the machine.
-        private static readonly Dictionary<string, string> Offline = new Dictionary<string, string> { ["ALTETIA_SERVER"] = "http://127.0.0.1:9/" };
-
-        private static AppProcess OpenFromMenu(string entry, IDictionary<string, string> environment = null, string dataFolder = null)
-        {
-            var app = new AppProcess(dataFolder: dataFolder, environment: environment ?? Offline);
-            app.AnswerPrompts();
-            app.Send("menu");
-            app.Send("tap " + entry);
-            return app;
-        }
-
         [Fact]
         public void EquipmentTickCascadesToMaterialsAndIsStored()
         {
-            using (var app = OpenFromMenu("Equipment"))
+            using (var app = AppProcess.Home())
             {
-                Assert.Contains("tabs: [Upgrades]* [Items]", app.Screen);
+                Assert.Contains("tabs: [Upgrades]* [Items]", app.Open("Equipment"));
                 app.WaitFor("0 / 5");
                 var screen = app.Send("toggle Braced Shield");
                 Assert.Equal(3, Regex.Matches(screen, @"Shield .*\(x\)").Count);
                 Assert.Contains("- Beetle First Dungeon ( )", screen);
                 Assert.Contains("3 / 5", screen);
-                var stored = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(app.DataFolder, ".local", "share", "preferences.json")))["EquipmentProgress"]);
+                var stored = JObject.Parse((string)app.Stored()["EquipmentProgress"]);
                 Assert.True((bool)stored["First"]["wooden_shield"]);
 
                 // Unticking a material unticks everything made from it.
@@ -65,8 +49,9 @@ namespace AlteTia.Tests.Jobs
         [Fact]
         public void EnemiesShowNormalBossAndStrategyTabsWithSearch()
         {
-            using (var app = OpenFromMenu("Enemies"))
+            using (var app = AppProcess.Home())
             {
+                app.Open("Enemies");
                 var screen = app.WaitFor("Green Blob");
                 Assert.Contains("tabs: [Normal]* [Bosses] [Strategies]", screen);
                 Assert.Matches(@"# Beasts\n- Forest Wolf\nHealth points: 6\n(.*\n)*# Other\n- Green Blob", screen);
@@ -91,8 +76,9 @@ namespace AlteTia.Tests.Jobs
         public void LeaderboardShowsTheServersEntriesAndOpensTheRun()
         {
             using (var backend = new BackendProcess())
-            using (var app = OpenFromMenu("Leaderboards", backend.Environment))
+            using (var app = AppProcess.Home(backend.Environment))
             {
+                app.Open("Leaderboards");
                 var screen = app.WaitFor("Tobi Lenz");
                 Assert.Contains("tabs: [Any% (Wii)]* [100% (Wii)]", screen);
                 Assert.Matches(@"- 1 Tobi Lenz 41m 07s 250ms\nConsole \d+ years ago\n- 2 Ana Ruiz", screen);
@@ -107,8 +93,9 @@ namespace AlteTia.Tests.Jobs
         [Fact]
         public void SpeedrunTimerStepsUndoesPausesAndConfirmsLeaving()
         {
-            using (var app = OpenFromMenu("Speedrun"))
+            using (var app = AppProcess.Home())
             {
+                app.Open("Speedrun");
                 app.Send("pick Category Any%");
                 Assert.Contains("[Start run]\n- Start 0:00.0\n- Beetle 0:00.0\n- First Dungeon 0:00.0\n- Finish 0:00.0", app.Send("tap Select run"));
                 // While the timer ticks the host waits its longest (20 s) for the app to go idle.
@@ -129,65 +116,39 @@ namespace AlteTia.Tests.Jobs
             }
         }
 
-        /// <summary>
-        /// Shows the menu entry locked and leading to the store, then earns the referral grant as a user does: the personal link
-        /// from "Share app", ten installs counted by the server (its affiliates.json), a start that asks the server and stores the
-        /// grant; the start after that builds the menu with the grant and is handed on.
-        /// </summary>
-        private static void WithReferralGrant(string entry, string unlock, Action<AppProcess> use)
+        [Fact]
+        public void GuidesAndTipsOpenOnlyWithTheReferralGrant()
         {
-            var data = Path.Combine(Path.GetTempPath(), "altetia-content-" + Guid.NewGuid().ToString("N"));
-            var store = Path.Combine(data, ".local", "share", "securestorage.json");
-            try
+            using (var backend = new BackendProcess())
+            using (var data = new TempFolder())
             {
-                using (var backend = new BackendProcess())
+                using (var app = AppProcess.Home(backend.Environment, data.Path))
                 {
-                    using (var app = OpenFromMenu(entry, backend.Environment, data))
-                    {
-                        Assert.StartsWith("In-app purchases", app.Screen);
-                        Assert.Contains("- " + entry + "\n🔒 Locked", app.Send("menu"));
-                        app.Send("tap Information");
-                        var id = Regex.Match(app.Send("tap Share app"), "id=([0-9a-f-]{36})").Groups[1].Value;
-                        File.WriteAllText(Path.Combine(backend.DataFolder, "affiliates.json"), new JObject { [id] = 10 }.ToString());
-                    }
-                    using (new AppProcess(dataFolder: data, environment: backend.Environment))
-                        for (var tries = 0; !File.Exists(store) || !File.ReadAllText(store).Contains(unlock); tries++)
-                        {
-                            Assert.True(tries < 100, "No referral grant stored");
-                            Thread.Sleep(100);
-                        }
-                    using (var app = new AppProcess(dataFolder: data, environment: backend.Environment))
-                    {
-                        app.AnswerPrompts();
-                        Assert.DoesNotContain("Locked", app.Send("menu"));
-                        use(app);
-                    }
+                    var menu = app.Send("menu");
+                    Assert.Contains("- Guides\n🔒 Locked", menu);
+                    Assert.Contains("- Tips and tricks\n🔒 Locked", menu);
+                    Assert.StartsWith("In-app purchases", app.Send("tap Guides"));
+                    backend.Refer(app.ShareLinkId(), 10);
+                }
+                // One start asks the server and stores the grant, the next builds the menu with it.
+                using (var app = new AppProcess(dataFolder: data.Path, environment: backend.Environment))
+                    app.WaitSecureStorage("viewModel:TipsAndTricksViewModel");
+                using (var app = AppProcess.Home(backend.Environment, data.Path))
+                {
+                    Assert.DoesNotContain("Locked", app.Send("menu"));
+                    Assert.Contains("- Beginner's guide", app.Send("tap Guides"));
+                    var screen = app.Send("tap Beginner's guide");
+                    // The title comes from its resx reference, the text from the embedded guide.
+                    Assert.Contains("web: Beginner's guide Beginner's guide Open Checklists from the menu", screen);
+                    Assert.DoesNotContain("resx:", screen);
+
+                    app.Open("Tips and tricks");
+                    Assert.Matches(@"- Search by progress\n.*\n- Two playthroughs\n.*\n- Upgrade chains", app.WaitFor("Upgrade chains"));
+                    screen = app.Send("type Search upgraded item");
+                    Assert.Contains("- Upgrade chains", screen);
+                    Assert.DoesNotContain("Two playthroughs", screen);
                 }
             }
-            finally
-            {
-                Directory.Delete(data, true);
-            }
         }
-
-        [Fact]
-        public void GuidesOpenOnlyWithTheReferralGrant() => WithReferralGrant("Guides", "viewModel:GuideSelectionViewModel", app =>
-        {
-            Assert.Contains("- Beginner's guide", app.Send("tap Guides"));
-            var screen = app.Send("tap Beginner's guide");
-            // The title comes from its resx reference, the text from the embedded guide.
-            Assert.Contains("web: Beginner's guide Beginner's guide Open Checklists from the menu", screen);
-            Assert.DoesNotContain("resx:", screen);
-        });
-
-        [Fact]
-        public void TipsAndTricksOpenOnlyWithTheReferralGrant() => WithReferralGrant("Tips and tricks", "viewModel:TipsAndTricksViewModel", app =>
-        {
-            app.Send("tap Tips and tricks");
-            Assert.Matches(@"- Search by progress\n.*\n- Two playthroughs\n.*\n- Upgrade chains", app.WaitFor("Upgrade chains"));
-            var screen = app.Send("type Search upgraded item");
-            Assert.Contains("- Upgrade chains", screen);
-            Assert.DoesNotContain("Two playthroughs", screen);
-        });
     }
 }

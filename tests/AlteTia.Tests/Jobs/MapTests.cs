@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AlteTia.Tests.Harness;
@@ -14,35 +13,26 @@ namespace AlteTia.Tests.Jobs
     public sealed class MapTests : IDisposable
     {
         private const string Link = "mvx://map/?map=overworld";
-        private static readonly Dictionary<string, string> Offline = new Dictionary<string, string> { ["ALTETIA_SERVER"] = "http://127.0.0.1:9/" };
         private static readonly string MapFile = Path.Combine(AppProcess.RepositoryRoot(), "stubs", "Backend", "data", "maps", "overworld.mbtiles");
-        private readonly string _data = Path.Combine(Path.GetTempPath(), "altetia-map-" + Guid.NewGuid().ToString("N"));
+        private readonly TempFolder _data = new TempFolder();
         private readonly string _target;
 
         public MapTests()
         {
-            _target = Path.Combine(_data, "Documents", "overworld.mbtiles");
-            Directory.CreateDirectory(Path.GetDirectoryName(_target));
-            Directory.CreateDirectory(Path.Combine(_data, ".local", "share"));
-            Write(new JObject { ["TermsOfServiceAccepted"] = "True", ["DataPrivacySettingsShown"] = "True", ["AndroidNavigationTutorialShown"] = "True" });
+            _target = Path.Combine(_data.Path, "Documents", "overworld.mbtiles");
+            _data.Answer();
         }
 
-        public void Dispose() => Directory.Delete(_data, true);
+        public void Dispose() => _data.Dispose();
 
-        private string PreferencesFile => Path.Combine(_data, ".local", "share", "preferences.json");
-
-        private void Write(JObject preferences) => File.WriteAllText(PreferencesFile, preferences.ToString());
-
-        private JObject Stored(string key) => JObject.Parse((string)JObject.Parse(File.ReadAllText(PreferencesFile))[key] ?? "{}");
+        private JObject Stored(string key) => JObject.Parse((string)AppProcess.StoredIn(_data.Path)[key] ?? "{}");
 
         [Fact]
         public void MapFromALinkSearchesMarksDoneFiltersSwitchesMapAndKeepsPositions()
         {
             File.Copy(MapFile, _target);
-            var preferences = JObject.Parse(File.ReadAllText(PreferencesFile));
-            preferences["MapSettings"] = "{\"AvailableMaps\":[\"overworld\"]}";
-            Write(preferences);
-            using (var app = new AppProcess(Link + "&data=2", _data, Offline))
+            _data.Answer(new JObject { ["MapSettings"] = "{\"AvailableMaps\":[\"overworld\"]}" });
+            using (var app = new AppProcess(Link + "&data=2", _data.Path))
             {
                 app.WaitFor("On the ledge above the east gate.");
                 app.Send("toggle Done");
@@ -70,7 +60,7 @@ namespace AlteTia.Tests.Jobs
         public void DownloadFetchesTheMapFileAndOpensTheMapAtItsStart()
         {
             using (var backend = new BackendProcess())
-            using (var app = new AppProcess(Link, _data, backend.Environment))
+            using (var app = new AppProcess(Link, _data.Path, backend.Environment))
             {
                 Assert.Contains("• Base maps", app.WaitFor("[Download]"));
                 app.Send("tap Download");
@@ -90,7 +80,7 @@ namespace AlteTia.Tests.Jobs
             var written = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             File.SetLastWriteTimeUtc(_target, written);
             using (var backend = new BackendProcess())
-            using (var app = new AppProcess(Link, _data, backend.Environment))
+            using (var app = new AppProcess(Link, _data.Path, backend.Environment))
             {
                 app.WaitFor("[Download]");
                 app.Send("tap Download");
@@ -105,7 +95,7 @@ namespace AlteTia.Tests.Jobs
             using (var backend = new BackendProcess())
             {
                 File.Delete(Path.Combine(backend.DataFolder, "maps", "overworld.mbtiles"));
-                using (var app = new AppProcess(Link, _data, backend.Environment))
+                using (var app = new AppProcess(Link, _data.Path, backend.Environment))
                 {
                     app.WaitFor("[Download]");
                     app.Send("tap Download");

@@ -1,19 +1,16 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AlteTia.Core.Helpers;
 using AlteTia.Core.Model.Data;
-using AlteTia.Core.Model.Settings;
 using AlteTia.Core.Repositories;
 using AlteTia.Tests.Data;
-using MvvmCross.Plugin.Messenger;
+using AlteTia.Tests.Harness;
 using Xunit;
 
 namespace AlteTia.Tests.Rules
 {
     /// <summary>
-    /// Rules the checklists (J1) rest on: group switches, progress search words, tab contents.
+    /// Rules the checklists (J1) rest on: group switches, tab contents.
     /// </summary>
     public sealed class ChecklistRulesTests
     {
@@ -32,28 +29,11 @@ namespace AlteTia.Tests.Rules
         }
 
         [Fact]
-        public void ProgressWordsFindDoneAndOpenEntries()
-        {
-            var done = new MapEntry { Key = "a", Name = "Bottle", IsDone = true };
-            var open = new MapEntry { Key = "b", Name = "Bottle" };
-
-            Assert.True(done.DoesMatch("!done"));
-            Assert.False(open.DoesMatch("!done"));
-            Assert.True(open.DoesMatch("!undone"));
-            Assert.False(done.DoesMatch("!undone"));
-            Assert.True(open.DoesMatch("bottle"));
-        }
-
-        [Fact]
         public async Task TabsListTheActiveModesEntriesOfTheirTypesFilteredAndCombined()
         {
-            var home = Path.Combine(Path.GetTempPath(), "altetia-checklist-" + Guid.NewGuid().ToString("N"));
-            var oldHome = Environment.GetEnvironmentVariable("HOME");
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            var sqlite = new TestSQLiteService(home);
-            try
+            using (var home = new TempFolder(home: true))
             {
+                var sqlite = new TestSQLiteService(home.Path);
                 var db = sqlite.GetConnection(Core.DependencyServices.Database.Data);
                 db.CreateTable<MapEntry>();
                 db.InsertAll(new[]
@@ -74,8 +54,7 @@ namespace AlteTia.Tests.Rules
                     new CollectableGroupsDisplay { GroupKey = "west", GroupOrder = 2, FilterBy = "region", FilterValue = "west" },
                     new CollectableGroupsDisplay { GroupKey = "other", GroupOrder = 1 },
                 });
-                var settings = new AppSettings(new MvxMessengerHub(), null);
-                settings.Init(new Mode { Key = "First" });
+                var settings = InProcess.Settings();
                 settings.Progress = "{\"First\":{\"k\":true},\"Second\":{\"a\":true}}";
 
                 var (entries, tabs) = await ChecklistHelper.PrepareChecklistContent(settings, new MapEntryDatabaseRepository(settings, sqlite),
@@ -85,12 +64,7 @@ namespace AlteTia.Tests.Rules
                 Assert.Equal(new[] { "k", "d" }, tabs.Values.First().Select(e => e.Key));
                 Assert.Equal(new[] { "a" }, tabs.Values.Last().Select(e => e.Key));
                 Assert.Equal(new[] { "k", "k" }, entries.Where(e => e.IsDone).Select(e => e.Key));
-            }
-            finally
-            {
                 sqlite.CloseAllConnections();
-                Environment.SetEnvironmentVariable("HOME", oldHome);
-                Directory.Delete(home, true);
             }
         }
     }

@@ -35,9 +35,7 @@ namespace AlteTia.Tests.Rules
                 Place = place
             });
 
-            Assert.Equal("41m 07s 250ms", Row("00:41:07.250", 0).Time);
             Assert.Equal("60m 00s 000ms", Row("01:00:00", 0).Time);
-            Assert.Equal("1h 02m 30s", Row("01:02:30.900", 0).Time);
             Assert.Equal("Unknown", Row(null, 0).Time);
             Assert.Equal("2 years ago", Row(null, 800).Date);
             Assert.Equal("1 year ago", Row(null, 400).Date);

@@ -21,23 +21,19 @@ namespace AlteTia.Tests.Rules
     /// </summary>
     public sealed class MapRulesTests : IDisposable
     {
-        private readonly string _home = Path.Combine(Path.GetTempPath(), "altetia-map-" + Guid.NewGuid().ToString("N"));
-        private readonly string _oldHome = Environment.GetEnvironmentVariable("HOME");
+        private readonly TempFolder _home = new TempFolder(home: true);
         private readonly MvxMessengerHub _messenger = new MvxMessengerHub();
         private readonly TestSQLiteService _sqlite;
         private readonly AppSettings _settings;
 
         public MapRulesTests()
         {
-            var documents = Path.Combine(_home, "Documents");
-            Directory.CreateDirectory(documents);
-            Environment.SetEnvironmentVariable("HOME", _home);
+            var documents = Path.Combine(_home.Path, "Documents");
             var root = AppProcess.RepositoryRoot();
             File.Copy(Path.Combine(root, "002_AlteTiaDroid", "Assets", "data.db3"), Path.Combine(documents, "data.db3"));
             File.Copy(Path.Combine(root, "stubs", "Backend", "data", "maps", "overworld.mbtiles"), Path.Combine(documents, "overworld.mbtiles"));
             _sqlite = new TestSQLiteService(documents);
-            _settings = new AppSettings(_messenger, null);
-            _settings.Init(new Mode { Key = "First" });
+            _settings = InProcess.Settings(_messenger);
             var mapSettings = _settings.MapSettings;
             mapSettings.AvailableMaps.Add("overworld");
             _settings.MapSettings = mapSettings;
@@ -46,8 +42,7 @@ namespace AlteTia.Tests.Rules
         public void Dispose()
         {
             _sqlite.CloseAllConnections();
-            Environment.SetEnvironmentVariable("HOME", _oldHome);
-            Directory.Delete(_home, true);
+            _home.Dispose();
         }
 
         private MapViewModel Map(bool appear = true)

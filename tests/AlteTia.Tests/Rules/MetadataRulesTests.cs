@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AlteTia.Core.Model.Messages;
@@ -8,8 +7,7 @@ using AlteTia.Core.Model.Settings;
 using AlteTia.Core.Services;
 using AlteTia.Droid.DependencyServices;
 using AlteTia.Resources;
-using Android.App;
-using Android.Runtime;
+using AlteTia.Tests.Harness;
 using MvvmCross.Plugin.Messenger;
 using Plugin.InAppBilling;
 using Xunit;
@@ -21,20 +19,9 @@ namespace AlteTia.Tests.Rules
     /// </summary>
     public sealed class MetadataRulesTests : IDisposable
     {
-        private readonly string _home = Path.Combine(Path.GetTempPath(), "altetia-meta-" + Guid.NewGuid().ToString("N"));
-        private readonly string _oldHome = Environment.GetEnvironmentVariable("HOME");
+        private readonly TempFolder _home = new TempFolder(home: true);
 
-        public MetadataRulesTests()
-        {
-            Directory.CreateDirectory(_home);
-            Environment.SetEnvironmentVariable("HOME", _home);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("HOME", _oldHome);
-            Directory.Delete(_home, true);
-        }
+        public void Dispose() => _home.Dispose();
 
         [Fact]
         public void GuidesTipsAndModeSecondAreLockedAndEveryGrantOpensThem()
@@ -55,13 +42,11 @@ namespace AlteTia.Tests.Rules
 
         private static (AppSettings, InAppPurchaseService, List<InAppPurchaseResponse>) NewStore()
         {
-            if (Application.Context == null)
-                new Application(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
-            Xamarin.Forms.Forms.Init(Application.Context, null);
+            InProcess.StartAndroid();
             var messenger = new MvxMessengerHub();
             var answers = new List<InAppPurchaseResponse>();
             messenger.Subscribe<InAppPurchaseResponse>(answers.Add, MvxReference.Strong);
-            var settings = new AppSettings(messenger, null);
+            var settings = InProcess.Settings(messenger);
             return (settings, new InAppPurchaseService(settings, messenger, new InAppBillingVerifyPurchase(), new VersionService()), answers);
         }
 
@@ -137,7 +122,7 @@ namespace AlteTia.Tests.Rules
         [Fact]
         public void OnlyFlatEquipmentProgressNeedsMigration()
         {
-            new ServerRulesTests.Setup().Initialize();
+            InProcess.Register();
             var migration = new MigrationService();
 
             Assert.True(migration.DataNeedsMigration("EquipmentProgress", "{\"sword\":true}"));

@@ -929,10 +929,6 @@ namespace AlteTia.Droid {
             
             public const int file_corrupted = 2131689475;
             
-            public const int shortcut_checklists = 2131689476;
-            
-            public const int shortcut_settings = 2131689477;
-            
             public const int toast_close_info = 2131689478;
             
             static String() {
@@ -940,18 +936,6 @@ namespace AlteTia.Droid {
             }
             
             private String() {
-            }
-        }
-        
-        public class Xml {
-            
-            public const int shortcuts = 2131886080;
-            
-            static Xml() {
-                Android.Runtime.ResourceIdManager.UpdateIdValues();
-            }
-            
-            private Xml() {
             }
         }
     }

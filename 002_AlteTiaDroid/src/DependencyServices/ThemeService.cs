@@ -7,42 +7,21 @@ using Xamarin.Forms;
 namespace AlteTia.Droid.DependencyServices
 {
     /// <summary>
-    /// Swaps the theme dictionary in the application resources; themes without a dictionary of
-    /// their own use the default one.
+    /// Replaces the theme dictionary merged into the application resources; themes without a
+    /// dictionary of their own use the default one.
     /// </summary>
     public class ThemeService : IThemeService
     {
         public void ApplyTheme(Theme theme, bool onlyResx = false)
         {
             var dictionaries = Application.Current.Resources.MergedDictionaries;
-            foreach (var old in dictionaries.Where(d => d is DefaultThemeResources || d is DarkThemeResources || d is LightThemeResources).ToList())
+            foreach (var old in dictionaries.ToList())
                 dictionaries.Remove(old);
-
-            switch (theme)
-            {
-                case Theme.Dark:
-                    dictionaries.Add(new DarkThemeResources());
-                    break;
-                case Theme.Light:
-                    dictionaries.Add(new LightThemeResources());
-                    break;
-                default:
-                    dictionaries.Add(new DefaultThemeResources());
-                    break;
-            }
+            dictionaries.Add(theme == Theme.Dark ? new DarkThemeResources()
+                : theme == Theme.Light ? new LightThemeResources() : (ResourceDictionary)new DefaultThemeResources());
         }
 
-        public Theme GetCurrentOSTheme()
-        {
-            switch (Application.Current.RequestedTheme)
-            {
-                case OSAppTheme.Dark:
-                    return Theme.Dark;
-                case OSAppTheme.Light:
-                    return Theme.Light;
-                default:
-                    return Theme.Default;
-            }
-        }
+        public Theme GetCurrentOSTheme() => Application.Current.RequestedTheme == OSAppTheme.Dark ? Theme.Dark
+            : Application.Current.RequestedTheme == OSAppTheme.Light ? Theme.Light : Theme.Default;
     }
 }

@@ -1,28 +1,12 @@
-using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using AlteTia.Core.Effects;
 using AlteTia.Core.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace AlteTia.Core.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
     public partial class EquipmentMainPage : MvxContentPage<EquipmentMainViewModel>
     {
-        public EquipmentMainPage()
-        {
-            InitializeComponent();
-            var deviceMargins = Helpers.OtherPlatformHelper.GetSafeAreaMargins();
-
-            // The safe-area margins are read once, when the page is built, and every footer made
-            // from this template reuses that bottom value. The transparent spacer keeps the last
-            // rows clear of the device's bottom edge.
-            DataListView.FooterTemplate = new DataTemplate(() => new Grid { HeightRequest = deviceMargins.Bottom, BackgroundColor = Color.Transparent });
-            DataListView.GroupHeaderTemplate = CreateGroupHeaderTemplate();
-        }
-
         private static DataTemplate CreateGroupHeaderTemplate()
         {
             return new DataTemplate(() =>

@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using AlteTia.Core.ViewModels;
 using AlteTia.Resources;
@@ -9,17 +7,8 @@ using FFImageLoading.Forms;
 
 namespace AlteTia.Core.Pages
 {
-	[MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EquipmentMainPage : MvxContentPage<EquipmentMainViewModel>
 	{
-		public EquipmentMainPage()
-		{
-			InitializeComponent();
-
-			App.Log("Starting EquipmentMainPage");
-		}
-
 		private IValueConverter GetConverter(string key)
 		{
 			// Page resources are checked before application resources, so a page-level entry
@@ -126,34 +115,7 @@ namespace AlteTia.Core.Pages
 				// The empty-check converter hides the materials row when the list has nothing to
 				// show, so no 8-unit top margin is left behind.
 				materials.SetBinding(VisualElement.IsVisibleProperty, new Binding("UpgradeMaterials", converter: GetConverter("EmptyToVisibilityConverter")));
-				BindableLayout.SetItemTemplate(materials, new DataTemplate(() => {
-					var materialImage = new DatabaseImage {
-						WidthRequest = 12,
-						HeightRequest = 12,
-						Margin = 2,
-					};
-					// Each material row passes converter parameter 0 to NumberNoneConverter for
-					// the ItemImage binding.
-					materialImage.SetBinding(DatabaseImage.DatabaseSourceProperty, new Binding(".ItemImage", converter: GetConverter("NumberNoneConverter"), converterParameter: 0));
-
-					var quantityLabel = new Label {
-						FontSize = 12,
-						VerticalOptions = LayoutOptions.Center,
-						HorizontalTextAlignment = TextAlignment.Center,
-					};
-					quantityLabel.SetBinding(Label.TextProperty, new Binding(".ItemQuantity", converter: GetConverter("NumberToStringConverter")));
-
-					return new StackLayout
-					{
-						Orientation = StackOrientation.Horizontal,
-						HorizontalOptions = LayoutOptions.FillAndExpand,
-						VerticalOptions = LayoutOptions.Start,
-						Children = {
-							materialImage,
-							quantityLabel,
-						},
-					};
-				}));
+				BindableLayout.SetItemTemplate(materials, CreateUpgradeMaterialTemplate());
 				Grid.SetRow(materials, 2);
 				Grid.SetColumn(materials, 1);
 				Grid.SetColumnSpan(materials, 2);

@@ -1,4 +1,3 @@
-using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using MvvmCross.Plugin.Messenger;
 using AlteTia.Core.Converters;
@@ -6,21 +5,16 @@ using AlteTia.Core.Extensions;
 using AlteTia.Core.Model.Data;
 using AlteTia.Core.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace AlteTia.Core.Pages
 {
-	[MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EquipmentMainPage : MvxContentPage<EquipmentMainViewModel>
 	{
-		public EquipmentMainPage()
+		private static DataTemplate CreateUpgradeMaterialTemplate()
 		{
-			InitializeComponent();
-
 			// Each upgrade material is built as one horizontal row in code. The template factory
 			// runs once per row, so every row gets its own labels and image.
-			UpgradeData.ItemTemplate = new DataTemplate(() => {
+			return new DataTemplate(() => {
 				var vert = new StackLayout()
 				{
 					Orientation = StackOrientation.Horizontal,

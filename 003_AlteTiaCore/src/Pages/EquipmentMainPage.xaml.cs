@@ -30,6 +30,9 @@ namespace AlteTia.Core.Pages {
 			_messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
 
 			InitializeComponent();
+			DataListView.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+			DataListView.FlowColumnTemplate = CreateEquipmentTemplate();
+			GroupFilterStack.ItemTemplate = CreateToggleItemTemplate();
 			AppearingLogic();
 		}
 

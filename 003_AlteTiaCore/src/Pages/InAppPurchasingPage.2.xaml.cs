@@ -14,6 +14,9 @@ namespace AlteTia.Core.Pages {
     ///</summary>
     public partial class InAppPurchasingPage : MvxContentPage<InAppPurchasingViewModel> {
         
+        private Grid ContentGrid;
+        private CheckBox SponsorCheckbox;
+
         /// <summary>
         /// Builds the page in code: a scrolling grid of six auto-height rows, with a dimmed overlay
         /// stacked over it in the same root grid cell.
@@ -231,6 +234,19 @@ namespace AlteTia.Core.Pages {
         /// </summary>
         private static string TranslateText(string key) {
             return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+        }
+
+        /// <summary>
+        /// Loader of the unlock products' rows: the product row of CreateProductTemplate.
+        /// </summary>
+        private class UnlockProductsTemplateLoader {
+            internal object[] parentValues;
+            internal InAppPurchasingPage root;
+
+            internal object LoadDataTemplate() => root.CreateProductTemplate().CreateContent();
+        }
+
+        private sealed class TipProductsTemplateLoader : UnlockProductsTemplateLoader {
         }
     }
 }

@@ -1,16 +1,12 @@
 using System.Collections.Generic;
-using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using AlteTia.Core.Controls;
 using AlteTia.Core.Extensions;
 using AlteTia.Core.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace AlteTia.Core.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
     public partial class InAppPurchasingPage : MvxContentPage<InAppPurchasingViewModel>
     {
         private DataTemplate CreateProductTemplate()

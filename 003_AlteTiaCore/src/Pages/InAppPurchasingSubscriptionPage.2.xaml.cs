@@ -9,6 +9,11 @@ namespace AlteTia.Core.Pages
 {
 	public partial class InAppPurchasingSubscriptionPage : global::MvvmCross.Forms.Views.MvxContentPage<InAppPurchasingSubscriptionViewModel>
 	{
+		private InAppPurchasingSubscriptionPage ContentPage;
+		private Grid ContentGrid;
+		private Grid SubscriptionTermsBackground;
+		private StackLayout SubscriptionTermsPopup;
+
 		[global::System.CodeDom.Compiler.GeneratedCode ("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		void InitializeComponent ()
 		{
@@ -92,7 +97,7 @@ namespace AlteTia.Core.Pages
 			subscriptionList.SetValue (View.MarginProperty, new Thickness (10, 0, 10, 20));
 			subscriptionList.SetValue (VisualElement.WidthRequestProperty, 580d);
 			subscriptionList.SetValue (VisualElement.BackgroundColorProperty, Color.Transparent);
-			var templateLoader = new SubscriptionItemTemplate ();
+			var templateLoader = new SubscriptionTemplate ();
 			// The template loader receives the chain of enclosing elements from the template up to
 			// the page, innermost first, so each item it builds can resolve names and resources
 			// through its ancestors.

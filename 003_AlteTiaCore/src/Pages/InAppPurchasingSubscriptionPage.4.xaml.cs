@@ -1,5 +1,4 @@
 namespace AlteTia.Core.Pages {
-    using MvvmCross.Forms.Presenters.Attributes;
     using MvvmCross.Forms.Views;
     using AlteTia.Core.Controls;
     using AlteTia.Core.Extensions;
@@ -9,12 +8,23 @@ namespace AlteTia.Core.Pages {
     
     
     [Xamarin.Forms.Xaml.XamlFilePathAttribute("Pages\\InAppPurchasingSubscriptionPage.xaml")]
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage=false)]
     public partial class InAppPurchasingSubscriptionPage : MvxContentPage<InAppPurchasingSubscriptionViewModel> {
         
         private sealed partial class SubscriptionTemplate {
             
+            internal object[] parentValues;
+            internal InAppPurchasingSubscriptionPage root;
+
+            /// <summary>
+            /// Loader of a plan's product rows: the row of CreateSelectableProductTemplate, grouped by the plan's row grid.
+            /// </summary>
+            private sealed class ProductTemplate {
+                internal object[] parentValues;
+                internal InAppPurchasingSubscriptionPage root;
+
+                internal object LoadDataTemplate() => root.CreateSelectableProductTemplate((Grid)parentValues[2]).CreateContent();
+            }
+
             internal object LoadDataTemplate() {
                 // Resolves a localized string through the markup extension directly, with no
                 // service provider, because the template is built in code rather than parsed from

@@ -1,25 +1,16 @@
-using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using AlteTia.Core.ViewModels;
 using AlteTia.Core.Model.Data;
 
 namespace AlteTia.Core.Pages
 {
-    [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InAppPurchasingSubscriptionPage : MvxContentPage<InAppPurchasingSubscriptionViewModel>
 	{
-		public InAppPurchasingSubscriptionPage ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Each row binds to a SelectablePurchasableProduct.
 		/// </summary>
-		private DataTemplate CreateSelectableProductTemplate()
+		private DataTemplate CreateSelectableProductTemplate(Grid EntryGrid)
 		{
 			return new DataTemplate(() =>
 			{

@@ -13,6 +13,14 @@ namespace AlteTia.Core.Pages
 {
     public partial class ItemListPage : MvxContentPage<ItemListViewModel>
     {
+        private ItemListPage ContentPage;
+        private ExtendedFlowListView DataListView;
+        private Frame SettingsPopupFrame;
+        private ScrollView FilterPopupScrollView;
+        private CommandGrid SettingsPopupCloseButton;
+        private Grid AdMobGrid;
+        private AdMobView AdMobView;
+
         /// <summary>
         /// The settings overlay is added after the list and spans rows 0 and 1, so it draws over
         /// the search bar and list while the ad row stays visible.
@@ -41,7 +49,7 @@ namespace AlteTia.Core.Pages
                 IconImageSource = "Settings.png",
                 Priority = 0
             };
-            settingsToolbarItem.SetBinding(MenuItem.CommandProperty, "ShowSettingsCommand");
+            settingsToolbarItem.SetBinding(Xamarin.Forms.MenuItem.CommandProperty, "ShowSettingsCommand");
             ToolbarItems.Add(settingsToolbarItem);
 
             var rootGrid = new Grid
@@ -306,6 +314,17 @@ namespace AlteTia.Core.Pages
         {
             // Read once, so later theme changes don't apply, unlike SetDynamicResource.
             return (T)Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Loader of the item template: the card of <see cref="LoadDataTemplate"/>.
+        /// </summary>
+        private sealed class ox
+        {
+            internal ItemListPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.LoadDataTemplate();
         }
     }
 

@@ -2,18 +2,11 @@ using Xamarin.Forms;
 using MvvmCross.Forms.Views;
 using AlteTia.Core.Model.Data;
 using AlteTia.Core.ViewModels;
-using MvvmCross.Forms.Presenters.Attributes;
 
 namespace AlteTia.Core.Pages
 {
-	[MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
 	public partial class ItemListPage : MvxContentPage<ItemListViewModel>
 	{
-		public ItemListPage()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds a fresh card tree on every call, so no view is shared between items; all bindings
 		/// resolve against the item set as the card's BindingContext.

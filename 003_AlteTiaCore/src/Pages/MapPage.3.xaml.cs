@@ -13,32 +13,16 @@ using DLToolkit.Forms.Controls;
 
 using AlteTia.Core.Model;
 using AlteTia.Resources;
-using AlteTia.Core.Helper;
 using AlteTia.Core.Services;
 using AlteTia.Core.ViewModels;
-using AlteTia.Core.Model.View;
 using AlteTia.Core.Model.Data;
-using AlteTia.Core.Model.Data.Lunch;
-using AlteTia.Core.Exceptions.Json;
-using AlteTia.Core.Extensions.Page;
-using AlteTia.Core.Helper.Calendar;
-using AlteTia.Core.Model.Data.Change;
-using AlteTia.Core.Model.Data.Message;
-using AlteTia.Core.Extensions.MapObject;
-using AlteTia.Core.Extensions.VisualElement;
 
 using Mapsui.UI.Forms;
 using Mapsui.Geometries;
 
 
 namespace AlteTia.Core.Pages {
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, WrapInNavigationPage = true, Position = MasterDetailPosition.Detail)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapPage : MvxContentPage<MapViewModel> {
-
-        public MapPage() {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the row template for map filter entries: icon, name and a picker of translated

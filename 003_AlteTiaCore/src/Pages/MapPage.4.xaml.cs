@@ -10,9 +10,6 @@ using AlteTia.Core.ViewModels;
 
 namespace AlteTia.Core.Pages
 {
-    [XamlFilePath("Pages\\MapPage.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, WrapInNavigationPage = true, Position = MasterDetailPosition.Detail)]
     public partial class MapPage : MvxContentPage<MapViewModel>
     {
         /// <summary>

@@ -12,6 +12,8 @@ namespace AlteTia.Core.Pages
     {
         private sealed partial class pj
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var grid = new Grid

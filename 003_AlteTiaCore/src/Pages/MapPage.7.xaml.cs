@@ -10,15 +10,8 @@ using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace AlteTia.Core.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-	[MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, WrapInNavigationPage = true, Position = MasterDetailPosition.Detail)]
 	public partial class MapPage : MvxContentPage<MapViewModel>
 	{
-		public MapPage()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds one filter group: a header row bound to ShowTitle, then the group's Entries
 		/// wrapped across the screen. Binding paths are strings, so renaming a group property

@@ -37,6 +37,12 @@ namespace AlteTia.Core.Pages
             _messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
             
             InitializeComponent();
+            Resources.Add("SpecialMapFilterEntryDataTemplate", CreateMapFilterEntryTemplate());
+            Resources.Add("RegionMapFilterEntryDataTemplate", LoadDataTemplate());
+            Resources.Add("DefaultMapFilterEntryDataTemplate", new DataTemplate(CreateMapFilterEntryView));
+            MapLevelItems.ItemTemplate = new DataTemplate(CreateMapLevelView);
+            SearchResultItems.ItemTemplate = new DataTemplate(new pj { parentValues = new object[] { this } }.LoadDataTemplate);
+            MapFilterGroupingItems.ItemTemplate = CreateMapFilterGroupingTemplate();
             // Array order sets each button's slot, from left to right.
             _userMarkerButtons = new[] { FirstUserMarkerButton, SecondUserMarkerButton, ThirdUserMarkerButton, FourthUserMarkerButton, FifthUserMarkerButton, SixthUserMarkerButton };
         }

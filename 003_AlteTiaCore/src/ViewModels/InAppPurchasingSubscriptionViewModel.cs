@@ -10,6 +10,7 @@ using AlteTia.Core.Model.Data;
 using AlteTia.Core.Resources;
 using AlteTia.Core.Services;
 using AlteTia.Resources;
+using Xamarin.Forms;
 
 namespace AlteTia.Core.ViewModels
 {
@@ -28,7 +29,7 @@ namespace AlteTia.Core.ViewModels
         public bool ShowInfo { get; private set; }
 
         public MvxAsyncCommand<SubscriptionPlan> SubscribeCommand { get; }
-        public MvxCommand<SelectablePurchasableProduct> ToggleRadioButtonCommand { get; }
+        public MvxCommand<RadioButton> ToggleRadioButtonCommand { get; }
         public MvxCommand ShowInfoCommand { get; }
         public MvxCommand HideInfoCommand { get; }
         public MvxCommand ManageSubscriptionsCommand { get; }
@@ -40,11 +41,7 @@ namespace AlteTia.Core.ViewModels
             : base(messenger, userDialogs, purchaseService)
         {
             SubscribeCommand = new MvxAsyncCommand<SubscriptionPlan>(plan => PurchaseCommand.ExecuteAsync(plan.Products.First(p => p.IsSelected).Product));
-            ToggleRadioButtonCommand = new MvxCommand<SelectablePurchasableProduct>(product =>
-            {
-                foreach (var other in Subscriptions.First(s => s.Products.Contains(product)).Products)
-                    other.IsSelected = other == product;
-            });
+            ToggleRadioButtonCommand = new MvxCommand<RadioButton>(radioButton => radioButton.IsChecked = true);
             ShowInfoCommand = new MvxCommand(() => ShowInfo = true);
             HideInfoCommand = new MvxCommand(() => ShowInfo = false);
             ManageSubscriptionsCommand = new MvxCommand(coreService.LaunchManageAppSubscriptions);

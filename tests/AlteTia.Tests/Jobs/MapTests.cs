@@ -41,6 +41,12 @@ namespace AlteTia.Tests.Jobs
                 app.Send("tap Close");
                 Assert.Contains("Old statue", app.Send("type Search heart"));
                 app.Send("tap Map filter");
+                app.Send("pick Region Bamboo Island");
+                app.Send("tap Save and close");
+                Assert.Contains("No entry matches \"gate\"", app.Send("type Search gate"));
+                app.Send("tap OK");
+                app.Send("tap Map filter");
+                app.Send("pick Region All regions");
                 app.Send("toggle Heart pieces");
                 app.Send("tap Save and close");
                 Assert.Contains("No entry matches \"heart\"", app.Send("type Search heart"));

@@ -186,6 +186,7 @@ namespace Android.App
             public int GetInt(int columnIndex) => columnIndex == 0 ? (int)DownloadStatus.Failed : 0;
             public long GetLong(int columnIndex) => 0;
             public string GetString(int columnIndex) => columnIndex == 1 ? "The download manager is not available" : null;
+            public void Close() { }
         }
     }
 }
@@ -199,6 +200,7 @@ namespace Android.Database
         int GetInt(int columnIndex);
         long GetLong(int columnIndex);
         string GetString(int columnIndex);
+        void Close();
     }
 }
 

@@ -146,11 +146,12 @@ namespace AlteTia.Droid.DependencyServices
 
                     while (toRetry)
                     {
+                        Android.Database.ICursor cursor = null;
                         try
                         {
                             try
                             {
-                                var cursor = downloadManager.InvokeQuery(q);
+                                cursor = downloadManager.InvokeQuery(q);
                                 cursor.MoveToFirst();
 
                                 var size = cursor.GetLong(cursor.GetColumnIndex(AndroidApp.DownloadManager.ColumnTotalSizeBytes));
@@ -221,15 +222,26 @@ namespace AlteTia.Droid.DependencyServices
                             {
                                 if ((await AlternateDownload(targetLocation, new List<Map> { map }).ConfigureAwait(false)).Any())
                                     toRetry = false;
+                                else
+                                {
+                                    DownloadFinished?.Invoke(this, false, ex.Message);
+                                    return false;
+                                }
                             }
                             catch (Exception ex)
                             {
                                 if ((await AlternateDownload(targetLocation, new List<Map> { map }).ConfigureAwait(false)).Any())
                                     toRetry = false;
+                                else
+                                {
+                                    DownloadFinished?.Invoke(this, false, ex.Message);
+                                    return false;
+                                }
                             }
                         }
                         finally
                         {
+                            cursor?.Close();
                             // The random delay runs after every poll, including the one that ends
                             // the loop, so the server gets 250 to 750 ms between polls.
                             await Task.Delay(r.Next(250, 750));

@@ -25,6 +25,11 @@ namespace AlteTia.Droid.DependencyServices
         private GlobalLayoutListener _globalLayoutListener;
 
         /// <summary>
+        /// Decor view the listener was registered on.
+        /// </summary>
+        private View _decorView;
+
+        /// <summary>
         /// Changed only through IsVisible, so IsVisibleChanged fires once per actual change.
         /// </summary>
         private bool _isVisible;
@@ -61,23 +66,25 @@ namespace AlteTia.Droid.DependencyServices
             
             var activity = CrossCurrentActivity.Current.Activity;
             _globalLayoutListener = new GlobalLayoutListener(activity, this);
-            activity.Window.DecorView.ViewTreeObserver.AddOnGlobalLayoutListener(
+            _decorView = activity.Window.DecorView;
+            _decorView.ViewTreeObserver.AddOnGlobalLayoutListener(
                 _globalLayoutListener);
         }
 
         /// <summary>
-        /// The listener is removed from the current activity's view tree. If the activity changed
-        /// since StartObserving, this targets a different view tree.
+        /// The listener is removed from the view tree it was registered on in StartObserving,
+        /// even if the activity changed since then.
         /// </summary>
         public void StopObserving()
         {
             if (_globalLayoutListener == null)
                 return;
          
-            CrossCurrentActivity.Current.Activity.Window.DecorView.ViewTreeObserver.RemoveOnGlobalLayoutListener(
+            _decorView.ViewTreeObserver.RemoveOnGlobalLayoutListener(
                 _globalLayoutListener);
             _globalLayoutListener.Dispose();
             _globalLayoutListener = null;
+            _decorView = null;
         }
 
         /// <summary>

@@ -33,6 +33,8 @@ namespace AlteTia.Droid
     public class FormsApplicationActivity : MvxFormsAppCompatActivity
     {
         DateTime _lastCloseInfoToast;
+        MvvmCross.Plugin.Messenger.MvxSubscriptionToken _mapEntryPopupShownToken;
+        MvvmCross.Plugin.Messenger.MvxSubscriptionToken _dungeonMapShownToken;
 
         protected override async void OnCreate(Bundle bundle)
         {
@@ -112,7 +114,7 @@ namespace AlteTia.Droid
             {
                 var messenger = Mvx.IoCProvider.Resolve<MvvmCross.Plugin.Messenger.IMvxMessenger>();
 
-                messenger.Subscribe<MapEntryPopupShown>(e =>
+                _mapEntryPopupShownToken = messenger.Subscribe<MapEntryPopupShown>(e =>
                 {
                     var iconResource = Resource.Drawable.ic_application;
 
@@ -129,7 +131,7 @@ namespace AlteTia.Droid
                     AddDynamicAppShortcut<MapEntryPopupShown>(iconResource, e.Entry.Name, $"mvx://map/?map={e.Entry.Map}&data={e.Entry.ID}");
                 }, MvvmCross.Plugin.Messenger.MvxReference.Strong);
 
-                messenger.Subscribe<DungeonMapShown>(e =>
+                _dungeonMapShownToken = messenger.Subscribe<DungeonMapShown>(e =>
                 {
                     AddDynamicAppShortcut<DungeonMapShown>(Resource.Drawable.ic_map_dungeon, AppResources.ResourceManager.GetString("MapName_" + e.Map.Key), $"mvx://map/?map={e.Map.Key}");
                 }, MvvmCross.Plugin.Messenger.MvxReference.Strong);
@@ -178,6 +180,16 @@ namespace AlteTia.Droid
                     }
                 }
             }
+        }
+
+        protected override void OnDestroy()
+        {
+            _mapEntryPopupShownToken?.Dispose();
+            _mapEntryPopupShownToken = null;
+            _dungeonMapShownToken?.Dispose();
+            _dungeonMapShownToken = null;
+
+            base.OnDestroy();
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults)

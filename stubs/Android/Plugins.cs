@@ -13,6 +13,12 @@ namespace Android.Gms.Common
     public sealed class GoogleApiAvailability { }
 }
 
+namespace Google.Ads.Mediation.Admob
+{
+    // The AdMob network adapter; a request's extras are keyed to its class.
+    public sealed class AdMobAdapter : Java.Lang.Object { }
+}
+
 namespace Android.Gms.Ads
 {
     public static class MobileAds

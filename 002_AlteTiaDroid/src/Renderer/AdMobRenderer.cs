@@ -1,6 +1,7 @@
 using Android.Content;
 using Android.OS;
 using Android.Gms.Ads;
+using Google.Ads.Mediation.Admob;
 using AlteTia.Core.Controls;
 using System;
 using Xamarin.Forms.Platform.Android;
@@ -122,7 +123,7 @@ namespace AlteTia.Droid.Renderer
                 {
                     var extras = new Bundle();
                     extras.PutString("npa", "1");
-                    builder.AddNetworkExtrasBundle(adView.Class, extras);
+                    builder.AddNetworkExtrasBundle(Java.Lang.Class.FromType(typeof(AdMobAdapter)), extras);
                 }
 
                 var adRequest = builder.Build();

@@ -40,9 +40,10 @@ namespace AlteTia.Droid.Renderer
             if (e.PropertyName == CustomTableView.SeparatorColorProperty.PropertyName)
             {
                 var tableView = (CustomTableView)Element;
-                // Replacing the divider drawable can reset the divider height, so only the initial
-                // setup sets it to 1.
+                // Replacing the divider drawable can reset the divider height, so it is set to 1
+                // again afterwards.
                 Control.Divider = new ColorDrawable(tableView.SeparatorColor.ToAndroid());
+                Control.DividerHeight = 1;
             }
         }
     }

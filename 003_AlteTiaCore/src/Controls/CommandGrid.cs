@@ -164,10 +164,32 @@ namespace AlteTia.Core.Controls
                 CommandParameter = cg.CommandParameter
             });
 
+            if (!ReferenceEquals(cg._subscribedCommand, cg.Command))
+            {
+                if (cg._subscribedCommand != null)
+                {
+                    cg._subscribedCommand.CanExecuteChanged -= cg.OnCanExecuteChanged;
+                }
+
+                cg._subscribedCommand = cg.Command;
+                if (cg._subscribedCommand != null)
+                {
+                    cg._subscribedCommand.CanExecuteChanged += cg.OnCanExecuteChanged;
+                }
+            }
+
             // The derived properties have no bindable backing, so bindings only refresh when these
             // notifications are raised here.
             cg.OnPropertyChanged(nameof(CurrentContentColor));
             cg.OnPropertyChanged(nameof(CurrentContentOpacity));
+        }
+
+        private ICommand _subscribedCommand;
+
+        private void OnCanExecuteChanged(object sender, System.EventArgs e)
+        {
+            OnPropertyChanged(nameof(CurrentContentColor));
+            OnPropertyChanged(nameof(CurrentContentOpacity));
         }
 
         /// <summary>

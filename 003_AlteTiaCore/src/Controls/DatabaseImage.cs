@@ -85,7 +85,7 @@ namespace AlteTia.Core.Controls
 
         /// <summary>
         /// async void: exceptions here are not observed by the caller. Overlapping changes can
-        /// finish out of order, so the last load to complete wins.
+        /// finish out of order, so a load whose source is no longer bound is discarded.
         /// </summary>
         private static async void DatabaseSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -117,6 +117,7 @@ namespace AlteTia.Core.Controls
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
+                            if (!string.Equals(image.DatabaseSource, targetSource, StringComparison.Ordinal)) return;
                             // Sets the image to the stream
                             var source = ImageSource.FromStream(() => new System.IO.MemoryStream(imageData.Data));
                             source.ClassId = targetSource;
@@ -140,6 +141,7 @@ namespace AlteTia.Core.Controls
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
+                            if (!string.Equals(image.DatabaseSource, targetSource, StringComparison.Ordinal)) return;
                             image.Source = null;
                             if (image.ResetImageSizeOnNull)
                             {
@@ -153,6 +155,7 @@ namespace AlteTia.Core.Controls
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
+                        if (!string.Equals(image.DatabaseSource, targetSource, StringComparison.Ordinal)) return;
                         image.Source = null;
                         if (image.ResetImageSizeOnNull)
                         {

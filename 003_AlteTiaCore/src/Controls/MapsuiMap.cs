@@ -211,11 +211,11 @@ namespace AlteTia.Core.Controls
                 if (Map == null)
                     return BackgroundColor;
 
-                int r = Convert.ToInt32(0.003921569f * Map.BackColor.R);
-                int g = Convert.ToInt32(0.003921569f * Map.BackColor.G);
-                int b = Convert.ToInt32(0.003921569f * Map.BackColor.B);
-                int a = Convert.ToInt32(0.003921569f * Map.BackColor.A);
-                return new Color(r, g, b, a);
+                int r = Map.BackColor.R;
+                int g = Map.BackColor.G;
+                int b = Map.BackColor.B;
+                int a = Map.BackColor.A;
+                return Color.FromRgba(r, g, b, a);
             }
             set
             {
@@ -411,7 +411,7 @@ namespace AlteTia.Core.Controls
 
         public void UpdateSingleLayer(string type)
         {
-            int index = 0;
+            int index = Map.Layers.Count();
             if (MapEntries == null)
                 return;
 

@@ -32,8 +32,8 @@ namespace AlteTia.Core.Converters
 
                 // Database Images
                 int indexOf = html.IndexOf("database-image:", StringComparison.Ordinal);
-                // The loop ends only when every marker is gone, because each pass replaces the
-                // current reference. It tests > 0, so a marker at index 0 is never processed.
+                // The loop ends because each pass resumes the search after the current marker.
+                // It tests > 0, so a marker at index 0 is never processed.
                 while (indexOf > 0)
                 {
                     // Assumes a closing quote follows. Without one, Substring gets a negative
@@ -86,12 +86,11 @@ namespace AlteTia.Core.Converters
                     }
                     catch
                     {
-                        // Clearing the reference guarantees progress. Without it, the same marker
-                        // would be found again and loop forever.
+                        // Clearing the reference drops an image that could not be resolved.
                         html = html.Replace("\"" + imageName + "\"", "\"\"");
                     }
                     
-                    indexOf = html.IndexOf("database-image:", StringComparison.Ordinal);
+                    indexOf = html.IndexOf("database-image:", indexOf + 1, StringComparison.Ordinal);
                 }
                 
                 // Embedded Images
@@ -148,11 +147,11 @@ namespace AlteTia.Core.Converters
                     }
                     catch
                     {
-                        // As above, blanking the reference keeps the loop from repeating forever.
+                        // As above, blanking the reference drops an image that could not be resolved.
                         html = html.Replace("\"" + imageName + "\"", "\"\"");
                     }
 
-                    indexOf = html.IndexOf("embedded-image:", StringComparison.Ordinal);
+                    indexOf = html.IndexOf("embedded-image:", indexOf + 1, StringComparison.Ordinal);
                 }
 
                 return html;

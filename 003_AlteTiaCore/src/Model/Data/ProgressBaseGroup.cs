@@ -20,6 +20,7 @@ namespace AlteTia.Core.Model.Data
 
 		private bool _isChangingChildElements;
 		private bool _isGettingGroupDoneValue;
+		private int _groupDoneReadVersion;
 		// The woven equality check would read the getter first and so trip the read guard.
 		[DoNotCheckEquality]
 		public bool IsDone
@@ -33,12 +34,14 @@ namespace AlteTia.Core.Model.Data
 				}
 				finally
 				{
-					// The read flag stays set for 200 ms so a setter call triggered by the display
-					// reading the value is ignored.
+					// The read flag stays set for 200 ms after the latest read so a setter call triggered
+					// by the display reading the value is ignored.
+					var readVersion = ++_groupDoneReadVersion;
 					Task.Run(async () =>
 					{
 						await Task.Delay(200);
-						_isGettingGroupDoneValue = false;
+						if (readVersion == _groupDoneReadVersion)
+							_isGettingGroupDoneValue = false;
 					});
 				}
 			}

@@ -89,7 +89,7 @@ namespace AlteTia.Core.Model.Settings
         /// </summary>
         public Theme SelectedAppTheme { get => (Theme)Enum.Parse(typeof(Theme), Preferences.Get(nameof(SelectedAppTheme), DefaultUserValues[nameof(SelectedAppTheme)].ToString())); set => Preferences.Set(nameof(SelectedAppTheme), value.ToString()); }
         public bool KeepScreenActive { get => Preferences.Get(nameof(KeepScreenActive), (bool)DefaultUserValues[nameof(KeepScreenActive)]); set => SetValueIfDifferent(KeepScreenActive, nameof(KeepScreenActive), value); }
-        public string ActiveMode { get => Preferences.Get(nameof(ActiveMode), DefaultUserValues[nameof(ActiveMode)].ToString()); set => SetValueIfDifferent(ActiveMode, nameof(ActiveMode), value); }
+        public string ActiveMode { get => Preferences.Get(nameof(ActiveMode), DefaultUserValues[nameof(ActiveMode)]?.ToString()); set => SetValueIfDifferent(ActiveMode, nameof(ActiveMode), value); }
         public bool ShowMapSearch { get => Preferences.Get(nameof(ShowMapSearch), (bool)DefaultUserValues[nameof(ShowMapSearch)]); set => SetValueIfDifferent(ShowMapSearch, nameof(ShowMapSearch), value); }
         public MapInteraction MapInteraction { get => (MapInteraction)Enum.Parse(typeof(MapInteraction), Preferences.Get(nameof(MapInteraction), DefaultUserValues[nameof(MapInteraction)].ToString())); set => Preferences.Set(nameof(MapInteraction), value.ToString()); }
         public bool OnlyTopMapMarker { get => Preferences.Get(nameof(OnlyTopMapMarker), (bool)DefaultUserValues[nameof(OnlyTopMapMarker)]); set => SetValueIfDifferent(OnlyTopMapMarker, nameof(OnlyTopMapMarker), value); }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
@@ -169,9 +170,17 @@ namespace AlteTia.Core.ViewModels.Base
             // until then, and any search before that returns early.
             _databaseRepository.GetAllAsync().ContinueWith(async data =>
             {
-                AllData = (await data).ToArray();
-                await DataLoaded();
-                SearchCommand.Execute();
+                try
+                {
+                    AllData = (await data).ToArray();
+                    await DataLoaded();
+                    SearchCommand.Execute();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    Mvx.IoCProvider.Resolve<IUserDialogs>().Alert(ex.Message, AppResources.AlertDialog_Title_Error, AppResources.AlertDialog_Action_OK);
+                }
             });
         }
 

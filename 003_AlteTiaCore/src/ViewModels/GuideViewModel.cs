@@ -104,9 +104,8 @@ namespace AlteTia.Core.ViewModels
 
         /// <summary>
         /// Turns quoted references into final values: "resx:Key" becomes a localized string,
-        /// "database-image:Name" and "embedded-image:Name" become base64 data URIs. Each loop runs
-        /// until its prefix is no longer in the text, so every pass must remove the reference it
-        /// found.
+        /// "database-image:Name" and "embedded-image:Name" become base64 data URIs. Each loop
+        /// resumes its search after the reference it found.
         /// </summary>
         private string ModifyContent(string content)
         {
@@ -119,7 +118,7 @@ namespace AlteTia.Core.ViewModels
             var fallBackImage = imageDB.GetFirstMatchingEntry<ImageEntry>(e => e.Name == "Icon_Fallback.png");
 
             //resx:
-            for (var startIndex = content.IndexOf("resx:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("resx:", StringComparison.Ordinal))
+            for (var startIndex = content.IndexOf("resx:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("resx:", startIndex + 1, StringComparison.Ordinal))
             {
                 // A reference ends at the next double quote; the replacement includes both quotes,
                 // so the reference has to be quoted in the markup.
@@ -135,6 +134,10 @@ namespace AlteTia.Core.ViewModels
                         // Replaces every copy of the same reference in one pass, quotes included.
                         content = content.Replace("\"" + refText + "\"", AppResources.ResourceManager.GetString(resKey));
                     }
+                    else
+                    {
+                        content = content.Replace("\"" + refText + "\"", "\"" + "\"");
+                    }
                 }
                 catch
                 {
@@ -142,7 +145,7 @@ namespace AlteTia.Core.ViewModels
             }
 
             //database-image:
-            for (var startIndex = content.IndexOf("database-image:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("database-image:", StringComparison.Ordinal))
+            for (var startIndex = content.IndexOf("database-image:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("database-image:", startIndex + 1, StringComparison.Ordinal))
             {
                 var endIndex = content.IndexOf("\"", startIndex, StringComparison.Ordinal);
                 var refText = content.Substring(startIndex, endIndex - startIndex);
@@ -181,14 +184,13 @@ namespace AlteTia.Core.ViewModels
                 }
                 catch
                 {
-                    // If resolving fails, the reference becomes an empty quoted value, so the loop
-                    // can go on.
+                    // If resolving fails, the reference becomes an empty quoted value.
                     content = content.Replace("\"" + refText + "\"", "\"" + "\"");
                 }
             }
 
             //embedded-image:
-            for (var startIndex = content.IndexOf("embedded-image:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("embedded-image:", StringComparison.Ordinal))
+            for (var startIndex = content.IndexOf("embedded-image:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("embedded-image:", startIndex + 1, StringComparison.Ordinal))
             {
                 var endIndex = content.IndexOf("\"", startIndex, StringComparison.Ordinal);
                 var refText = content.Substring(startIndex, endIndex - startIndex);

@@ -793,6 +793,7 @@ namespace AlteTia.Core.ViewModels
                 }
                 else
                 {
+                    this.UnregisterSelectedEntryPropertyChanged();
                     this.LoadSingleProgress(entry);
                     this.SelectedEntry = entry;
                     this.RegisterSelectedEntryPropertyChanged();

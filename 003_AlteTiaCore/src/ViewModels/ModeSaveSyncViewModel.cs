@@ -194,6 +194,12 @@ namespace AlteTia.Core.ViewModels
                     var sourceKey = SourceMode.Key;
                     var targetKey = TargetMode.Key;
 
+                    if (sourceKey == targetKey)
+                    {
+                        _navigationService.Close(this);
+                        return;
+                    }
+
                     if (data.ContainsKey(sourceKey))
                     {
                         if (data.ContainsKey(targetKey))
@@ -219,7 +225,7 @@ namespace AlteTia.Core.ViewModels
                             data.Add(targetKey, new Dictionary<string, bool>());
                         }
                         // Add throws if the source key already exists; in this branch it does not,
-                        // but when source and target share a key, line 202 has already added it.
+                        // and source and target never share a key here.
                         data.Add(sourceKey, new Dictionary<string, bool>());
                     }
 
@@ -285,7 +291,7 @@ namespace AlteTia.Core.ViewModels
                         }
                         // Example: a source with no entry and a target {a:true} end up as source
                         // {a:true} and target {}.
-                        data.Add(sourceKey, temp);
+                        data[sourceKey] = temp;
                     }
 
                     var progressValue = JsonConvert.SerializeObject(data, new BooleanJsonConverter());

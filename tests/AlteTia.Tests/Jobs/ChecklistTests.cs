@@ -129,6 +129,9 @@ namespace AlteTia.Tests.Jobs
                 Assert.Equal("{\"First\":{\"heartpiece_01\":true},\"Second\":{\"heartpiece_02\":true}}", Change("Swap"));
                 app.Send("tap Mode progress");
                 Assert.Equal("{\"First\":{\"heartpiece_01\":true},\"Second\":{\"heartpiece_01\":true}}", Change("Copy"));
+                app.Send("tap Mode progress");
+                app.Send("pick To mode First playthrough");
+                Assert.Equal("{\"First\":{\"heartpiece_01\":true},\"Second\":{\"heartpiece_01\":true}}", Change("Move"));
             }
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
@@ -235,14 +236,22 @@ namespace AlteTia.Core.ViewModels.Base
 
             // The load is not awaited, so Initialize returns before AllData is set, and the
             // continuation may run off the UI thread. The outer task completes at the first await
-            // in the lambda, so exceptions after that are not observed.
+            // in the lambda, so a failure is reported inside it.
             _databaseRepository.GetAllAsync().ContinueWith(async data =>
             {
-                AllData = (await data).ToArray();
+                try
+                {
+                    AllData = (await data).ToArray();
 
-                await DataLoaded();
+                    await DataLoaded();
 
-                SearchCommand.Execute();
+                    SearchCommand.Execute();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    Mvx.IoCProvider.Resolve<IUserDialogs>().Alert(ex.Message, AppResources.AlertDialog_Title_Error, AppResources.AlertDialog_Action_OK);
+                }
             });
         }
         

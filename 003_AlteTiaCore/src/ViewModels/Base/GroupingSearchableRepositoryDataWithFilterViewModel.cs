@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
@@ -198,11 +199,19 @@ namespace AlteTia.Core.ViewModels.Base
             // DataLoaded and the first search also run there.
             _databaseRepository.GetAllAsync().ContinueWith(async x =>
             {
-                AllData = (await x).ToArray();
+                try
+                {
+                    AllData = (await x).ToArray();
 
-                await DataLoaded();
+                    await DataLoaded();
 
-                SearchCommand.Execute();
+                    SearchCommand.Execute();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    Mvx.IoCProvider.Resolve<IUserDialogs>().Alert(ex.Message, AppResources.AlertDialog_Title_Error, AppResources.AlertDialog_Action_OK);
+                }
             });
         }
 

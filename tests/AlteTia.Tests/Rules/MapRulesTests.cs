@@ -30,7 +30,7 @@ namespace AlteTia.Tests.Rules
         {
             var documents = Path.Combine(_home.Path, "Documents");
             var root = AppProcess.RepositoryRoot();
-            File.Copy(Path.Combine(root, "002_AlteTiaDroid", "Assets", "data.db3"), Path.Combine(documents, "data.db3"));
+            File.Copy(Path.Combine(root, "AlteTia.Droid", "Assets", "data.db3"), Path.Combine(documents, "data.db3"));
             File.Copy(Path.Combine(root, "stubs", "Backend", "data", "maps", "overworld.mbtiles"), Path.Combine(documents, "overworld.mbtiles"));
             _sqlite = new TestSQLiteService(documents);
             _settings = InProcess.Settings(_messenger);

@@ -20,13 +20,13 @@ namespace AlteTia.Droid
             
             if (!File.Exists(dbPath) || appSettings.DataDatabaseVersion < packageInfo.VersionCode)
             {
-                string exc = null;
+                string errorMessage = null;
                 do
                 {
                     try
                     {
                         System.Threading.Thread.Sleep(Math.Abs(5 - (tries * 100)));
-                        exc = null;
+                        errorMessage = null;
 						using (var br = new BinaryReader(Android.App.Application.Context.Assets.Open("data.db3")))
 						using (var bw = new BinaryWriter(new FileStream(dbPath, FileMode.Create)))
                         {
@@ -39,13 +39,13 @@ namespace AlteTia.Droid
                         }
 
                         System.Threading.Thread.Sleep(Math.Abs(5 - (tries * 100)));
-                        int tableInfo;
+                        int imageColumnCount;
                         using (var c = new SQLite.SQLiteConnection(dbPath))
                         { 
-	                        tableInfo = c.GetTableInfo("images").Count;
+	                        imageColumnCount = c.GetTableInfo("images").Count;
                         }
 
-                        if (tableInfo > 0)
+                        if (imageColumnCount > 0)
                         {
                             appSettings.DataDatabaseVersion = packageInfo.VersionCode;
                             break;
@@ -53,17 +53,17 @@ namespace AlteTia.Droid
                     }
                     catch(SQLite.SQLiteException ex)
                     {
-                        exc = ex.Message;
+                        errorMessage = ex.Message;
                         File.Delete(dbPath);
                     }
                     catch (Exception ex)
                     {
-	                    exc = ex.Message;
+	                    errorMessage = ex.Message;
                         File.Delete(dbPath);
                     }
                 } while (tries-- > 0);
 
-                if(!string.IsNullOrEmpty(exc))
+                if(!string.IsNullOrEmpty(errorMessage))
                     throw new ApplicationException(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.Resources.GetText(Droid.Resource.String.error_database_copy_failed));
             }
         }

@@ -11,7 +11,7 @@ namespace AlteTia.Droid
     [Application(Debuggable=false)]
     public class MainApplication : Application, Application.IActivityLifecycleCallbacks
     {
-        public MainApplication(IntPtr handle, JniHandleOwnership transer) : base(handle, transer) { }
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public override void OnCreate()
         {

@@ -45,14 +45,14 @@ namespace Java.Util
         {
             var p = name.Split('-');
             if (p.Length != 5) throw new ArgumentException("Invalid UUID string: " + name);
-            long H(int i) => long.Parse(p[i], NumberStyles.HexNumber);
-            return new UUID((H(0) << 32) | (H(1) << 16) | H(2), (H(3) << 48) | H(4));
+            long HexField(int i) => long.Parse(p[i], NumberStyles.HexNumber);
+            return new UUID((HexField(0) << 32) | (HexField(1) << 16) | HexField(2), (HexField(3) << 48) | HexField(4));
         }
 
         public override string ToString()
         {
-            string D(long v, int digits) => (v & ((1L << (digits * 4)) - 1) | (1L << (digits * 4))).ToString("x").Substring(1);
-            return $"{D(MostSignificantBits >> 32, 8)}-{D(MostSignificantBits >> 16, 4)}-{D(MostSignificantBits, 4)}-{D(LeastSignificantBits >> 48, 4)}-{D(LeastSignificantBits, 12)}";
+            string HexDigits(long v, int digits) => (v & ((1L << (digits * 4)) - 1) | (1L << (digits * 4))).ToString("x").Substring(1);
+            return $"{HexDigits(MostSignificantBits >> 32, 8)}-{HexDigits(MostSignificantBits >> 16, 4)}-{HexDigits(MostSignificantBits, 4)}-{HexDigits(LeastSignificantBits >> 48, 4)}-{HexDigits(LeastSignificantBits, 12)}";
         }
     }
 

@@ -66,28 +66,28 @@ namespace AlteTia.Core.Controls
         private static void OnCommandPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             // Checks that the bindable is a command frame
-            if (!(bindable is CommandFrame cg))
+            if (!(bindable is CommandFrame frame))
             {
                 return;
             }
 
             // Only change up command stuff if it was actually changed
-            if (cg.GestureRecognizers.Where(g => g is TapGestureRecognizer).Cast<TapGestureRecognizer>().Where(g => g.Command == cg.Command).Any(g => g.CommandParameter != cg.CommandParameter))
+            if (frame.GestureRecognizers.Where(g => g is TapGestureRecognizer).Cast<TapGestureRecognizer>().Where(g => g.Command == frame.Command).Any(g => g.CommandParameter != frame.CommandParameter))
             {
                 // We change the parameters only
 
-                // Catches the tapgesturerecognizer for normal plugins and for GVZ implementations
-                foreach (var item in cg.GestureRecognizers)
+                // Catches the tap and the click gesture recognizers
+                foreach (var item in frame.GestureRecognizers)
                 {
                     // Click recognizers are updated too so their parameter stays consistent with
                     // the tap recognizer.
                     if (item is TapGestureRecognizer tg)
                     {
-                        tg.CommandParameter = cg.CommandParameter;
+                        tg.CommandParameter = frame.CommandParameter;
                     }
                     else if (item is ClickGestureRecognizer ck)
                     {
-                        ck.CommandParameter = cg.CommandParameter;
+                        ck.CommandParameter = frame.CommandParameter;
                     }
                 }
 
@@ -96,13 +96,13 @@ namespace AlteTia.Core.Controls
 
             // Else we create a clean slate
             // Clear up any tapgesturerecognizer holed up on
-            cg.GestureRecognizers.Clear();
+            frame.GestureRecognizers.Clear();
             // Clearing first means only one tap recognizer exists afterwards; recognizers added
             // elsewhere on this frame are removed as well.
-            cg.GestureRecognizers.Add(new TapGestureRecognizer
+            frame.GestureRecognizers.Add(new TapGestureRecognizer
             {
-                Command = cg.Command,
-                CommandParameter = cg.CommandParameter
+                Command = frame.Command,
+                CommandParameter = frame.CommandParameter
             });
         }
     }

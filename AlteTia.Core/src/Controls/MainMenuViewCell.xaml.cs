@@ -12,7 +12,7 @@ namespace AlteTia.Core.Controls
     {
         protected readonly IDeviceInfoService deviceInfoService;
 
-        public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(string), typeof(MainMenuViewCell), defaultValue: null, defaultBindingMode: BindingMode.OneWay, propertyChanged: OnItemsSourceChanged);
+        public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(string), typeof(MainMenuViewCell), defaultValue: null, defaultBindingMode: BindingMode.OneWay, propertyChanged: OnImageSourceChanged);
         public string ImageSource
         {
             get { return (string)GetValue(ImageSourceProperty); }
@@ -123,7 +123,7 @@ namespace AlteTia.Core.Controls
             CellContent.Padding = newMargin;
         }
 
-        static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
+        static void OnImageSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = bindable as MainMenuViewCell;
             if (!(control is MainMenuViewCell) || control.CellImage is null) return;

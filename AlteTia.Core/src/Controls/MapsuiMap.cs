@@ -635,16 +635,16 @@ namespace AlteTia.Core.Controls
                 }
             }
 
-            doneEntries = entries.Where(e => e.Type == marker.Type && !e.IsDone).ToArray();
-            if (doneEntries.Any())
+            MapEntry[] openEntries = entries.Where(e => e.Type == marker.Type && !e.IsDone).ToArray();
+            if (openEntries.Any())
             {
-                string doneLayerName = GetLayerNameFor(marker, false);
-                Features iconFeatures = GetIconFeatures(doneEntries, marker);
+                string openLayerName = GetLayerNameFor(marker, false);
+                Features iconFeatures = GetIconFeatures(openEntries, marker);
                 if (iconFeatures.Any())
                 {
-                    MemoryLayer doneLayer = new MemoryLayer(doneLayerName)
+                    MemoryLayer openLayer = new MemoryLayer(openLayerName)
                     {
-                        Name = doneLayerName,
+                        Name = openLayerName,
                         DataSource = new MemoryProvider(iconFeatures),
                         Style = GetSymbolStyle(marker.Type),
                         IsMapInfoLayer = marker.Popup,
@@ -652,7 +652,7 @@ namespace AlteTia.Core.Controls
                         MaxVisible = marker.MaxVisible
                     };
 
-                    layers.Add(doneLayer);
+                    layers.Add(openLayer);
                 }
             }
 

@@ -44,11 +44,11 @@ namespace AlteTia.Core.Pages
         
         private void UpdateSafeAreaMargins()
         {
-            var thisThickness = _deviceInfo.GetDeviceMargins();
+            var deviceMargins = _deviceInfo.GetDeviceMargins();
             const int margin = 15;
             // Sides get 10 plus the device inset and the bottom adds the inset to 15; the top
             // stays a flat 15. E.g. insets left 0, right 0, bottom 34 give (10, 15, 10, 49).
-            ContentGrid.Margin = new Xamarin.Forms.Thickness(10.0 + thisThickness.Left, margin, 10.0 + thisThickness.Right, margin + thisThickness.Bottom);
+            ContentGrid.Margin = new Xamarin.Forms.Thickness(10.0 + deviceMargins.Left, margin, 10.0 + deviceMargins.Right, margin + deviceMargins.Bottom);
         }
     }
 }

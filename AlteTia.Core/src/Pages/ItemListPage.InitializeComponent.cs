@@ -32,7 +32,7 @@ namespace AlteTia.Core.Pages
             SetDynamicResource(BackgroundColorProperty, "DarkBackgroundColor");
             IconImageSource = "Items.png";
 
-            var itemTemplateLoader = new ox { root = this };
+            var itemTemplateLoader = new ItemTemplateLoader { root = this };
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] { itemTemplate, this };
             Resources.Add("ItemTemplate", itemTemplate);
@@ -319,7 +319,7 @@ namespace AlteTia.Core.Pages
         /// <summary>
         /// Loader of the item template: the card of <see cref="LoadDataTemplate"/>.
         /// </summary>
-        private sealed class ox
+        private sealed class ItemTemplateLoader
         {
             internal ItemListPage root;
             internal object[] parentValues;

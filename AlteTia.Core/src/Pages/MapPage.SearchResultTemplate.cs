@@ -10,7 +10,7 @@ namespace AlteTia.Core.Pages
 {
     public partial class MapPage
     {
-        private sealed partial class pj
+        private sealed partial class SearchResultTemplateLoader
         {
             internal object[] parentValues;
 

@@ -41,7 +41,7 @@ namespace AlteTia.Core.Pages
             Resources.Add("RegionMapFilterEntryDataTemplate", LoadDataTemplate());
             Resources.Add("DefaultMapFilterEntryDataTemplate", new DataTemplate(CreateMapFilterEntryView));
             MapLevelItems.ItemTemplate = new DataTemplate(CreateMapLevelView);
-            SearchResultItems.ItemTemplate = new DataTemplate(new pj { parentValues = new object[] { this } }.LoadDataTemplate);
+            SearchResultItems.ItemTemplate = new DataTemplate(new SearchResultTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate);
             MapFilterGroupingItems.ItemTemplate = CreateMapFilterGroupingTemplate();
             // Array order sets each button's slot, from left to right.
             _userMarkerButtons = new[] { FirstUserMarkerButton, SecondUserMarkerButton, ThirdUserMarkerButton, FourthUserMarkerButton, FifthUserMarkerButton, SixthUserMarkerButton };

@@ -39,13 +39,13 @@ namespace AlteTia.Core.Repositories
             {
                 // Recolouring changes the returned line objects in place; when several
                 // MapLineColor rows match a type and map, the first one wins.
-                var alts = GetAlternativeType<MapLineColor>().ToArray();
+                var lineColors = GetAlternativeType<MapLineColor>().ToArray();
 
                 foreach (var line in lines)
                 {
-                    if (alts.Any(c => c.Type == line.Type && c.Map == _currentMap))
+                    if (lineColors.Any(c => c.Type == line.Type && c.Map == _currentMap))
                     {
-                        line.Color = alts.First(c => c.Type == line.Type && c.Map == _currentMap).Color;
+                        line.Color = lineColors.First(c => c.Type == line.Type && c.Map == _currentMap).Color;
                     }
                 }
             }
@@ -60,13 +60,13 @@ namespace AlteTia.Core.Repositories
 
             if (!string.IsNullOrEmpty(_currentMap))
             {
-                var alts = (await GetAlternativeTypeAsync<MapLineColor>().ConfigureAwait(false)).ToArray();
+                var lineColors = (await GetAlternativeTypeAsync<MapLineColor>().ConfigureAwait(false)).ToArray();
 
                 foreach (var line in lines)
                 {
-                    if (alts.Any(c => c.Type == line.Type && c.Map == _currentMap))
+                    if (lineColors.Any(c => c.Type == line.Type && c.Map == _currentMap))
                     {
-                        line.Color = alts.First(c => c.Type == line.Type && c.Map == _currentMap).Color;
+                        line.Color = lineColors.First(c => c.Type == line.Type && c.Map == _currentMap).Color;
                     }
                 }
             }

@@ -34,21 +34,21 @@ namespace AlteTia.Core.ViewModels
         /// <summary>
         /// Also used by the grouped page of the overflow tab.
         /// </summary>
-        internal static void WatchTabChange(IMvxFormsPagePresenter _formsPagePresenter, IMvxViewModel viewModel)
+        internal static void WatchTabChange(IMvxFormsPagePresenter formsPagePresenter, IMvxViewModel viewModel)
         {
-            if (!(_formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
+            if (!(formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
                 return;
 
             // The handler detaches itself before swapping pages, so it runs once for the tab
             // change that leaves this page.
             EventHandler handler = null;
-            handler = (sender, e) => OnTabbedPageCurrentPageChanged(_formsPagePresenter, viewModel, handler);
+            handler = (sender, e) => OnTabbedPageCurrentPageChanged(formsPagePresenter, viewModel, handler);
             tab.CurrentPageChanged += handler;
         }
 
-        private static void OnTabbedPageCurrentPageChanged(IMvxFormsPagePresenter _formsPagePresenter, IMvxViewModel viewModel, EventHandler handler)
+        private static void OnTabbedPageCurrentPageChanged(IMvxFormsPagePresenter formsPagePresenter, IMvxViewModel viewModel, EventHandler handler)
         {
-            if (!(_formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
+            if (!(formsPagePresenter.CurrentPageTree[2] is TabbedPage tab))
                 return;
 
 
@@ -67,10 +67,10 @@ namespace AlteTia.Core.ViewModels
 
                     var instanceRequest = new MvxViewModelInstanceRequest(typeof(CollectableMoreTabViewModel));
                     // A null parameter makes Prepare keep the list it already holds.
-                    instanceRequest.ViewModelInstance = _formsPagePresenter.ViewModelLoader.LoadViewModel<IEnumerable<CollectableRootViewModel.CollectableDataModel>>(
+                    instanceRequest.ViewModelInstance = formsPagePresenter.ViewModelLoader.LoadViewModel<IEnumerable<CollectableRootViewModel.CollectableDataModel>>(
                         instanceRequest, null, null, null);
 
-                    var page = _formsPagePresenter.CreatePage(typeof(CollectableMoreTabPage), instanceRequest,
+                    var page = formsPagePresenter.CreatePage(typeof(CollectableMoreTabPage), instanceRequest,
                         new MvxTabbedPagePresentationAttribute(TabbedPosition.Tab));
 
                     tab.Children.Add(page);

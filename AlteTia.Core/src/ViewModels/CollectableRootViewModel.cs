@@ -300,13 +300,13 @@ namespace AlteTia.Core.ViewModels
 
 				IEnumerable<(string, bool)> GetLocalProgressDictionary(IEnumerable<MapEntry> mapEntries)
 				{
-					MapEntry[] m = mapEntries.ToArray();
+					MapEntry[] entries = mapEntries.ToArray();
 
 					var localProgressDictionary = JsonConvert.DeserializeObject<IDictionary<string, IDictionary<string, bool>>>(_appSettings.Progress);
 
 					if (localProgressDictionary != null && localProgressDictionary.ContainsKey(activeMode))
 					{
-						foreach (var e in m)
+						foreach (var e in entries)
 						{
 							yield return (e.Key, localProgressDictionary[activeMode].ContainsKey(e.Key) && localProgressDictionary[activeMode][e.Key]);
 						}

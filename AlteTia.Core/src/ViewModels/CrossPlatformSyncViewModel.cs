@@ -203,10 +203,10 @@ namespace AlteTia.Core.ViewModels
         {
             if (string.IsNullOrEmpty(SyncID))
                 return false;
-            var test = SyncID?.Trim();
+            var trimmedSyncId = SyncID?.Trim();
             // The regex is not anchored, so any run of six or more valid characters anywhere in
             // the ID passes.
-            return Regex.IsMatch(test, @"[A-Za-z0-9\-]{6,}");
+            return Regex.IsMatch(trimmedSyncId, @"[A-Za-z0-9\-]{6,}");
         }
         #endregion
     }

@@ -114,8 +114,8 @@ namespace AlteTia.Core.ViewModels
                 return content;
             }
 
-            var imageDB = Mvx.IoCProvider.Resolve<IImageDatabaseRepository>();
-            var fallBackImage = imageDB.GetFirstMatchingEntry<ImageEntry>(e => e.Name == "Icon_Fallback.png");
+            var imageRepository = Mvx.IoCProvider.Resolve<IImageDatabaseRepository>();
+            var fallBackImage = imageRepository.GetFirstMatchingEntry<ImageEntry>(e => e.Name == "Icon_Fallback.png");
 
             //resx:
             for (var startIndex = content.IndexOf("resx:", StringComparison.Ordinal); startIndex > 0; startIndex = content.IndexOf("resx:", startIndex + 1, StringComparison.Ordinal))
@@ -156,7 +156,7 @@ namespace AlteTia.Core.ViewModels
                     if (refArray.Length != 0 && !string.IsNullOrEmpty(refArray[1]))
                     {
                         var name = refArray[1]?.Trim();
-                        var image = imageDB.GetFirstMatchingEntry<ImageEntry>(e => e.Name == name);
+                        var image = imageRepository.GetFirstMatchingEntry<ImageEntry>(e => e.Name == name);
 
                         var format = "png";
                         // Only a ".jpg" name changes the MIME type; every other name is sent as

@@ -331,9 +331,9 @@ namespace AlteTia.Core.ViewModels
         private string GetNewGuidCode()
         {
             var guid = Guid.NewGuid();
-            var chars = Convert.ToBase64String(guid.ToByteArray());
+            var base64 = Convert.ToBase64String(guid.ToByteArray());
 
-            return CleanCode(chars.ToUpper());
+            return CleanCode(base64.ToUpper());
         }
     }
 }

@@ -121,10 +121,10 @@ namespace AlteTia.Core.ViewModels
                 SelectedMenuItem = null;
 
                 // Minimize the menu to open the active viewmodel, that is already opened if it is already the correct one
-                var menuButton = Application.Current.MainPage;
+                var mainPage = Application.Current.MainPage;
                 // The flyout can be the root page or sit inside a NavigationPage; any other root
                 // layout leaves the menu as it is.
-                switch (menuButton)
+                switch (mainPage)
                 {
                     case FlyoutPage masterPage:
                         masterPage.IsPresented = false;

@@ -137,8 +137,8 @@ namespace AlteTia.Droid.DependencyServices
                     var downloadManager = (AndroidApp.DownloadManager)context.GetSystemService(AndroidContent.Context.DownloadService);
 
                     var downloadId = downloadManager.Enqueue(request);
-                    var q = new AndroidApp.DownloadManager.Query();
-                    q.SetFilterById(downloadId);
+                    var query = new AndroidApp.DownloadManager.Query();
+                    query.SetFilterById(downloadId);
 
                     var toRetry = true;
 
@@ -151,7 +151,7 @@ namespace AlteTia.Droid.DependencyServices
                         {
                             try
                             {
-                                cursor = downloadManager.InvokeQuery(q);
+                                cursor = downloadManager.InvokeQuery(query);
                                 cursor.MoveToFirst();
 
                                 var size = cursor.GetLong(cursor.GetColumnIndex(AndroidApp.DownloadManager.ColumnTotalSizeBytes));

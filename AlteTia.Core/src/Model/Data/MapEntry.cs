@@ -204,21 +204,21 @@ namespace AlteTia.Core.Model.Data
 		/// </summary>
 		protected override string GetFilterRelevantContent(bool repeatName)
 		{
-			var match = new StringBuilder();
-			match.AppendLine(Name);
+			var builder = new StringBuilder();
+			builder.AppendLine(Name);
 			// Resource lookups that find nothing add an empty line.
-			match.AppendLine(AppResources.ResourceManager.GetString($"MapName_{Map}"));
-			match.AppendLine(AppResources.ResourceManager.GetString($"ActiveMode_{Mode}_Name"));
-			match.AppendLine(Type);
-			match.AppendLine(Region);
-			match.AppendLine(Description);
-			match.AppendLine(AdditionalData);
-			match.AppendLine(ExtraData);
+			builder.AppendLine(AppResources.ResourceManager.GetString($"MapName_{Map}"));
+			builder.AppendLine(AppResources.ResourceManager.GetString($"ActiveMode_{Mode}_Name"));
+			builder.AppendLine(Type);
+			builder.AppendLine(Region);
+			builder.AppendLine(Description);
+			builder.AppendLine(AdditionalData);
+			builder.AppendLine(ExtraData);
 
 			if (repeatName)
-				match.AppendLine(Name);
+				builder.AppendLine(Name);
 
-			return match.ToString();
+			return builder.ToString();
 		}
 	}
 }

@@ -44,16 +44,16 @@ namespace AlteTia.Core.Model.Data
 		/// </summary>
 		protected override string GetFilterRelevantContent(bool repeatName)
 		{
-			var match = new StringBuilder();
-			match.AppendLine(Name);
-			match.AppendLine(AppResources.ResourceManager.GetString($"MapName_{Map}"));
-			match.AppendLine(AppResources.ResourceManager.GetString($"ActiveMode_{Mode}_Name"));
-			match.AppendLine(Type);
+			var builder = new StringBuilder();
+			builder.AppendLine(Name);
+			builder.AppendLine(AppResources.ResourceManager.GetString($"MapName_{Map}"));
+			builder.AppendLine(AppResources.ResourceManager.GetString($"ActiveMode_{Mode}_Name"));
+			builder.AppendLine(Type);
 
 			if (repeatName)
-				match.AppendLine(Name);
+				builder.AppendLine(Name);
 
-			return match.ToString();
+			return builder.ToString();
 		}
 	}
 }

@@ -154,9 +154,9 @@ namespace AlteTia.Core.ViewModels.Base
 
             // The group filter is stored as a JSON string, so the object is read back through
             // ToString.
-            var fgf = appSettings.ChecklistSettings[checklistSettingsPrefix + "::ShowGroupFilter"];
-            if (fgf != null)
-                ShowGroupFilter = JsonConvert.DeserializeObject<GroupFilterEntry[]>(fgf.ToString());
+            var rawGroupFilter = appSettings.ChecklistSettings[checklistSettingsPrefix + "::ShowGroupFilter"];
+            if (rawGroupFilter != null)
+                ShowGroupFilter = JsonConvert.DeserializeObject<GroupFilterEntry[]>(rawGroupFilter.ToString());
 
             var sortOrderIndex = appSettings.ChecklistSettings[checklistSettingsPrefix + "::SortOrderIndex"];
             // This writes the field directly and raises no change notification. If parsing fails,

@@ -30,7 +30,7 @@ namespace Android.OS
         public void PutString(string key, string value) { }
     }
 
-    public enum BuildVersionCodes { NMr1 = 25, R = 30 }
+    public enum BuildVersionCodes { Kitkat = 19, M = 23, NMr1 = 25, R = 30 }
 
     public static class Build
     {

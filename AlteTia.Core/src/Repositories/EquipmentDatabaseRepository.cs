@@ -41,10 +41,9 @@ namespace AlteTia.Core.Repositories
 
                 foreach (var upgrade in upgradeMaterials)
                 {
-                    var u = upgrade;
                     // A material may be an Item or another piece of equipment; items are tried
                     // first.
-                    u.Item = (IEquipmentItem)items.FirstOrDefault(i => i.Key == upgrade.ItemKey) ?? data.FirstOrDefault(d => d.Key == upgrade.ItemKey);
+                    upgrade.Item = (IEquipmentItem)items.FirstOrDefault(i => i.Key == upgrade.ItemKey) ?? data.FirstOrDefault(d => d.Key == upgrade.ItemKey);
                 }
 
                 foreach (var entry in data)

@@ -46,7 +46,7 @@ namespace AlteTia.Core.Templates
 				// A Frame whose context is not a MapEntry opens no popup.
 				if (element != null)
 				{
-					var parent = ((Element) frame).Parent;
+					var parent = frame.Parent;
 					if (parent != null)
 					{
 						FindPageParent(parent);

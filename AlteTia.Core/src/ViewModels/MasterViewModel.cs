@@ -203,7 +203,7 @@ namespace AlteTia.Core.ViewModels
             // categories. With categories but no steps, only the leaderboard shows.
             if (categories.Count > 0)
             {
-                if (_speedrunStepDatabaseRepository.StepCountForCategories(categories.Select(c => (string)c.Key).ToArray()) > 0)
+                if (_speedrunStepDatabaseRepository.StepCountForCategories(categories.Select(c => c.Key).ToArray()) > 0)
                 {
                     menuList.Add(GetMenuItem<SpeedrunViewModel>("Speedrun.png", AppResources.SpeedrunPage_Title));
                 }

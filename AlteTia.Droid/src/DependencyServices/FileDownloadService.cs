@@ -393,7 +393,7 @@ namespace AlteTia.Droid.DependencyServices
         {
             // Runtime permission requests exist from API 23; on older versions the manifest grant
             // is enough.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (AndroidContent.PM.Permission.Granted == AndroidApp.Application.Context.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage))
                     return true;

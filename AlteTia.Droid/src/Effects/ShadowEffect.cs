@@ -26,9 +26,9 @@ namespace AlteTia.Droid.Effects
                 if (effect != null)
                 {
                     // Radius and distances are passed to SetShadowLayer as given, in pixels.
-                    float radius = (float)effect.Radius;
-                    float dX = (float)effect.DistanceX;
-                    float dY = (float)effect.DistanceY;
+                    float radius = effect.Radius;
+                    float dX = effect.DistanceX;
+                    float dY = effect.DistanceY;
                     Android.Graphics.Color color = effect.Color.ToAndroid();
                     label.SetShadowLayer(radius, dX, dY, color);
                 }

@@ -24,7 +24,7 @@ namespace AlteTia.Droid.Renderer
             // Transparent background of WebView
             Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
             // Hardware layers are used from API 19 and software layers below.
-            Control.SetLayerType((int)Build.VERSION.SdkInt >= 19 ? LayerType.Hardware : LayerType.Software, null);
+            Control.SetLayerType(Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat ? LayerType.Hardware : LayerType.Software, null);
         }
     }
 }

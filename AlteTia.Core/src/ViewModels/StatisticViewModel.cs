@@ -45,7 +45,7 @@ namespace AlteTia.Core.ViewModels
 		}
 
 		/// <summary>
-		/// Unused in this class as shown.
+		/// Not used in this class.
 		/// </summary>
 		private readonly Func<MapEntry, string> _statisticGrouping = (MapEntry e) => e.Map;
 		private readonly Func<MapEntry, string> _groupName = (MapEntry e) => AppResources.ResourceManager.GetString($"MapName_{e.Map}");

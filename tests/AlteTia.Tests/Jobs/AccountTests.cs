@@ -12,7 +12,7 @@ using Xunit;
 namespace AlteTia.Tests.Jobs
 {
     /// <summary>
-    /// Push messages, sync, purchases, sponsors, sharing and referrals, help, information and settings (J9, J12-J18).
+    /// Push messages, sync, purchases, sponsors, sharing and referrals, help, information and settings.
     /// </summary>
     public sealed class AccountTests : IDisposable
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace AlteTia.Tests.Jobs
 {
     /// <summary>
-    /// Checklists and modes (J1, J2, J10, J11, J21): ticking and finding entries, statistics, the active mode, mode progress, links.
+    /// Checklists and modes: ticking and finding entries, statistics, the active mode, mode progress, links.
     /// </summary>
     public sealed class ChecklistTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace AlteTia.Tests.Jobs
 {
     /// <summary>
-    /// Reference content (J3-J8): equipment and items, enemies, guides and tips (locked), the speedrun timer, leaderboards.
+    /// Reference content: equipment and items, enemies, guides and tips (locked), the speedrun timer, leaderboards.
     /// </summary>
     public sealed class ContentTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace AlteTia.Tests.Jobs
 {
     /// <summary>
-    /// The map (J19) and the map download (J20), opened by a link, in a data folder whose start prompts are answered.
+    /// The map and the map download, opened by a link, in a data folder whose start prompts are answered.
     /// </summary>
     public sealed class MapTests : IDisposable
     {

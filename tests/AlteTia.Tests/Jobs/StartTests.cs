@@ -5,7 +5,7 @@ using Xunit;
 namespace AlteTia.Tests.Jobs
 {
     /// <summary>
-    /// The start from the launcher (S0-S4): first start, prompts, migration of the old equipment progress.
+    /// The start from the launcher: first start, prompts, migration of the old equipment progress.
     /// </summary>
     public sealed class StartTests
     {

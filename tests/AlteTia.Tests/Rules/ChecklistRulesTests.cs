@@ -10,7 +10,7 @@ using Xunit;
 namespace AlteTia.Tests.Rules
 {
     /// <summary>
-    /// Rules the checklists (J1) rest on: group switches, tab contents.
+    /// Rules the checklists rest on: group switches, tab contents.
     /// </summary>
     public sealed class ChecklistRulesTests
     {

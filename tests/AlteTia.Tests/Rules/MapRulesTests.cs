@@ -17,7 +17,7 @@ using Xunit;
 namespace AlteTia.Tests.Rules
 {
     /// <summary>
-    /// Rules of the map (J19) on its view model over the sample data.db3 and map file, in a fresh data folder that is HOME.
+    /// Rules of the map on its view model over the sample data.db3 and map file, in a fresh data folder that is HOME.
     /// </summary>
     public sealed class MapRulesTests : IDisposable
     {

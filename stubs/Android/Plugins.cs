@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads (Android.Gms.Ads), Plugin.CurrentActivity and AuditApp.Android. No ad ever loads: a banner's
+// Stand-in for Google Mobile Ads (Android.Gms.Ads, with its AdMob adapter), Plugin.CurrentActivity and AuditApp.Android. No ad ever loads: a banner's
 // listener is told "no fill" on the main loop, an interstitial is never loaded. The rating prompt of AuditApp never shows.
 using System;
 using Android.App;

@@ -55,18 +55,23 @@ namespace AlteTia.Droid.DependencyServices
 
         public void DeleteDatabase(Database database, string map = null)
         {
-            // MapDirectory deletes every file directly inside the Documents folder, not only
-            // .mbtiles files. The map argument is ignored.
+            // MapDirectory deletes every .mbtiles file directly inside the Documents folder. The
+            // map argument is ignored. A deleted file's cached connection is closed and dropped,
+            // so the next request opens the file that replaces it.
             if (database == Database.MapDirectory)
             {
-                foreach (var filePath in Directory.GetFiles(GetDatabasePath(database)))
+                foreach (var filePath in Directory.GetFiles(GetDatabasePath(database), "*.mbtiles"))
                 {
+                    if (_connections.TryRemove(filePath, out var connection))
+                        connection.CloseAsync().Wait();
                     File.Delete(filePath);
                 }
 
                 return;
             }
 
+            if (_connections.TryRemove(GetDatabasePath(database, map), out var cached))
+                cached.CloseAsync().Wait();
             if (DatabaseExists(database, map))
                 File.Delete(GetDatabasePath(database, map));
         }

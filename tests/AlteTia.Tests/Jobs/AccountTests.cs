@@ -246,6 +246,7 @@ namespace AlteTia.Tests.Jobs
         public void SettingsAreStoredAndDeletionsAskFirst()
         {
             var map = _data.Write("Documents/overworld.mbtiles", "tiles");
+            var other = _data.Write("Documents/readme.txt", "not a map");
             using (var app = AppProcess.Home(dataFolder: _data.Path))
             {
                 app.Send("toggle Piece of Heart 3");
@@ -269,6 +270,7 @@ namespace AlteTia.Tests.Jobs
                 app.Send("tap Delete map data");
                 app.Send("tap Yes");
                 Assert.False(File.Exists(map));
+                Assert.True(File.Exists(other));
                 app.Send("tap Delete progress");
                 app.Send("tap Delete progress only");
                 app.Send("tap Yes");

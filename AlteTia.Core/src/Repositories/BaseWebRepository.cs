@@ -28,27 +28,20 @@ namespace AlteTia.Core.Repositories
         }
 
         /// <summary>
-        /// Any failure in the request or in parsing is swallowed and yields a new T(), so callers
-        /// cannot tell an error from an empty result.
+        /// A failure in the request or in parsing is thrown to the caller, so it can tell an error
+        /// from an empty result.
         /// </summary>
         protected async Task<T> GetAsync<T>(string url) where T: new()
         {
             var client = CreateHttpClient();
 
-            try
-            {
-                var response = await client.GetStringAsync(url);
+            var response = await client.GetStringAsync(url);
 
-                // Parsing runs on a thread-pool thread so a large payload does not block the
-                // calling context.
-                var results = (await Task.Run(() => JsonConvert.DeserializeObject<T>(response)));
-                
-                return results;
-            }
-            catch
-            {
-                return new T();
-            }
+            // Parsing runs on a thread-pool thread so a large payload does not block the
+            // calling context.
+            var results = (await Task.Run(() => JsonConvert.DeserializeObject<T>(response)));
+            
+            return results;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace AlteTia.Core.Repositories
     }
 
     /// <summary>
-    /// Leaderboard entries from the speedrun server; a failed request gives no entries.
+    /// Leaderboard entries from the speedrun server; a failed request throws.
     /// </summary>
     public class SpeedrunApiRepository : BaseWebRepository, ISpeedrunApiRepository
     {

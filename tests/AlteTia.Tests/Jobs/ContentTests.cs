@@ -88,6 +88,11 @@ namespace AlteTia.Tests.Jobs
                 Assert.Contains("opened: https://www.speedrun.com/sample-game/run/run001", app.Send("tap Tobi Lenz"));
                 Assert.DoesNotContain("Tobi Lenz", app.Send("tap 100% (Wii)"));
             }
+            using (var app = AppProcess.Home())
+            {
+                app.Open("Leaderboards");
+                app.WaitFor("Connection refused");
+            }
         }
 
         [Fact]
